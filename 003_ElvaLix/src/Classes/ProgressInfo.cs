@@ -1,0 +1,8 @@
+namespace ElvaLix.Classes
+{
+    public class ProgressInfo : EventArgs
+    {
+        public int Percent;
+        public string Account;
+    }
+}
