@@ -10,7 +10,7 @@ namespace ElvaLix
     /// Holds injected services so Razor components sharing this base class can use them without
     /// declaring their own injections.
     /// </summary>
-    public class _Imports : ComponentBase
+    public partial class _Imports
     {
         [Inject] OptimizeDataBindService OptimizeDataBindService { get; set; }
 

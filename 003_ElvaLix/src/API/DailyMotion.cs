@@ -103,6 +103,26 @@ namespace ElvaLix.API
         }
 
         /// <summary>
+        /// Uses the OAuth refresh_token grant with the stored refresh token and the client
+        /// credentials. It stores and returns the new access token.
+        /// </summary>
+        public async Task<string> GetRefreshToken()
+        {
+            var request = new FormUrlEncodedContent(new[]
+            {
+            new    KeyValuePair<string, string>("grant_type", "refresh_token"),
+            new    KeyValuePair<string, string>("client_id", ClientId),
+            new    KeyValuePair<string, string>("client_secret", ClientSecret),
+            new    KeyValuePair<string, string>("refresh_token", RefreshToken)
+        });
+            var response = await _client.PostAsync(OauthTokenUrl, request);
+            response.EnsureSuccessStatusCode();
+            dynamic d = JsonConvert.DeserializeObject(await response.Content.ReadAsStringAsync());
+            Accesstoken = d.access_token.ToString();
+            return Accesstoken;
+        }
+
+        /// <summary>
         /// Obtains a fresh token before every call, then returns the parsed profile as a JToken, or
         /// null if no token was issued.
         /// </summary>

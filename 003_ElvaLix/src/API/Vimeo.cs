@@ -1,6 +1,6 @@
 using Newtonsoft.Json;
 using System.Net;
-using VelrevanModels.UploadVideoModel;
+using static VelrevanModels.UploadVideoModel;
 
 namespace ElvaLix.API
 {
@@ -488,5 +488,27 @@ namespace ElvaLix.API
             return isTagChanged;
         }
         #endregion
+    }
+
+    /// <summary>
+    /// Body of an upload ticket request: {"upload":{"approach":..,"size":..}}.
+    /// </summary>
+    public class JsonRequestResourceList<TApproach, TSize>
+    {
+        public JsonRequestResourceList(JsonRequestResource<TApproach, TSize> upload) => this.upload = upload;
+
+        public JsonRequestResource<TApproach, TSize> upload { get; set; }
+    }
+
+    public class JsonRequestResource<TApproach, TSize>
+    {
+        public JsonRequestResource(TApproach approach, TSize size)
+        {
+            this.approach = approach;
+            this.size = size;
+        }
+
+        public TApproach approach { get; set; }
+        public TSize size { get; set; }
     }
 }

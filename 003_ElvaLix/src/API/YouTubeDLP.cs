@@ -7,7 +7,7 @@ using Newtonsoft.Json;
 using YoutubeDLSharp;
 using YoutubeDLSharp.Options;
 using YoutubeDLSharp.Metadata;
-using YouTuber;
+using static ElvaLix.API.YouTuber;
 
 namespace ElvaLix.API
 {

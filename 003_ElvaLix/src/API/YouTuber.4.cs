@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using System.Web;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Database.Classes;
 
 namespace ElvaLix.API
 {

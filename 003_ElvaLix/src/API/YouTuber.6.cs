@@ -435,7 +435,7 @@ namespace ElvaLix.API
         }
         #endregion
 
-        public async Task<object> GetVideosForChannels(string channelID, string pageToken, int pagesize)
+        public async Task<dynamic> GetVideosForChannels(string channelID, string pageToken, int pagesize)
         {
             string ap = "";
 
@@ -490,7 +490,7 @@ namespace ElvaLix.API
             return null;
         }
 
-        public async Task<object> GetVideoDetails(string videoid)
+        public async Task<dynamic> GetVideoDetails(string videoid)
         {
             var parameters = new Dictionary<string, string>
                 {

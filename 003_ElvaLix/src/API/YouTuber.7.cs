@@ -15,28 +15,6 @@ namespace ElvaLix.API
     public partial class YouTuber
     {
 
-		/// <summary>
-		/// Flat record built from one video's metadata reply; counts are long because view totals
-		/// can exceed the int range.
-		/// </summary>
-		public class VideoInfo
-		{
-			public string Category { get; set; }
-			public string ChannelID { get; set; }
-			public string ChannelTitle { get; set; }
-			public long CommentCount { get; set; }
-			public string Description { get; set; }
-			public long NumDislikes { get; set; }
-			public long NumLikes { get; set; }
-			public DateTime Published { get; set; }
-			public string Thumbnail { get; set; }
-			public string Title { get; set; }
-			public string URL { get; set; }
-			public string VideoID { get; set; }
-			public long ViewCount { get; set; }
-			public List<string> Keywords { get; set; }
-		}
-
 
 		/// <summary>
 		/// Reads only the first entry of "items", so an empty items array fails here; the reply

@@ -1,4 +1,3 @@
-using AngleSharp.Dom;
 using Flurl;
 using HtmlAgilityPack;
 using Newtonsoft.Json;
@@ -152,7 +151,7 @@ namespace ElvaLix.API
             return (urlChannel.Segments[urlChannel.Segments.Count() - 1].ToString());
 
         }
-        public async Task<object> GetChannelDetails(string channelid)
+        public async Task<dynamic> GetChannelDetails(string channelid)
         {
             var parms = new Dictionary<string, string>
             {

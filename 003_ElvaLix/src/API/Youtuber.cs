@@ -6,9 +6,8 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
-using ElvaLix.Classes.Functions;
+using static ElvaLix.Classes.Functions;
 using VelrevanModels;
-using VelrevanModels.CommunityPostsModels;
 using static VelrevanModels.ChannelPageModel;
 
 namespace ElvaLix.API

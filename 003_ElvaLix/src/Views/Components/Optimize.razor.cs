@@ -5,10 +5,7 @@ using System.Net.Http.Headers;
 using System.Text;
 using ElvaLix;
 using ElvaLix.Classes;
-using ElvaLix.Interface;
-using ElvaLix.Server_Client.Downloader;
 using ElvaLix.Services;
-using ElvaLix.VideosDownload;
 using VelrevanModels;
 
 namespace ElvaLix.Views.Components
@@ -355,7 +352,7 @@ namespace ElvaLix.Views.Components
                     task.UploadVideoId = isVideoSaved;
                     task.AddedOn = DateTime.Now.ToString("yyyy-MM-dd");
                     task.Status = TaskModel.Status.Pending;
-                    task.TaskType = TaskModel.TaskType.DailyMotion;
+                    task.TaskType = TaskModel.TaskType.Dailymotion;
                     // New tasks copy whatever error state Globals currently holds.
                     task.Error = Globals.IsError;
                     task.ErrorName = Globals.ErrorName;
@@ -838,7 +835,7 @@ namespace ElvaLix.Views.Components
                         StartTimer();
                         switch (getPendingTask.TaskType)
                         {
-                            case TaskModel.TaskType.DailyMotion:
+                            case TaskModel.TaskType.Dailymotion:
                                 // The channel is looked up again by the id stored on the saved
                                 // upload, not taken from the form fields, because the form is
                                 // cleared as soon as the tasks are queued.
@@ -1012,7 +1009,7 @@ namespace ElvaLix.Views.Components
             {
                 VideoId = uploadinfo.VMVideoId;
             }
-            else if (getPendingTask.TaskType == TaskModel.TaskType.DailyMotion)
+            else if (getPendingTask.TaskType == TaskModel.TaskType.Dailymotion)
             {
                 VideoId = uploadinfo.DMVideoId;
             }
@@ -1029,7 +1026,7 @@ namespace ElvaLix.Views.Components
                     CompletedOn = DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss", cultureinfo),
                     UploadVideoId = getPendingTask.UploadVideoId,
                     AddedOn = getPendingTask.AddedOn,
-                    Status = TaskModel.Status.Completed,
+                    Status = TaskModel.Status.Done,
                     TaskType = getPendingTask.TaskType,
                     Error = Globals.IsError,
                     ErrorName = Globals.ErrorName
@@ -1055,7 +1052,7 @@ namespace ElvaLix.Views.Components
                     CompletedOn = DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss", cultureinfo),
                     UploadVideoId = getPendingTask.UploadVideoId,
                     AddedOn = getPendingTask.AddedOn,
-                    Status = TaskModel.Status.Completed,
+                    Status = TaskModel.Status.Done,
                     TaskType = getPendingTask.TaskType,
                     Error = Globals.IsError,
                     ErrorName = Globals.ErrorName

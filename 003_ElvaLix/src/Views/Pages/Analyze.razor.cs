@@ -3,20 +3,19 @@ using Flurl.Http;
 using System.IO.Compression;
 using ElvaLix.API;
 using ElvaLix.Classes;
-using ElvaLix.Lang;
 using ElvaLix.Services;
 using VelrevanModels;
 using Microsoft.AspNetCore.Components;
 using Microsoft.JSInterop;
 using System.Net.NetworkInformation;
 using System.Net.WebSockets;
-using VelrevanModels.GroupTagModel;
-using VelrevanModels.FavTagModel;
-using VelrevanModels.GroupHashTagModel;
-using VelrevanModels.FavHashTagModel;
+using static VelrevanModels.GroupTagModel;
+using static VelrevanModels.FavTagModel;
+using static VelrevanModels.GroupHashTagModel;
+using static VelrevanModels.FavHashTagModel;
 using Microsoft.AspNetCore.Components.Web;
 using System.Text.RegularExpressions;
-using VelrevanModels.LastVideoModel;
+using static VelrevanModels.LastVideoModel;
 
 namespace ElvaLix.Views.Pages
 {

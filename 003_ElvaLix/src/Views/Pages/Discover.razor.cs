@@ -1,6 +1,7 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
+using FocusEventArgs = Microsoft.AspNetCore.Components.Web.FocusEventArgs;
 using Microsoft.JSInterop;
 using System.Text.RegularExpressions;
 using ElvaLix.API;
@@ -9,11 +10,11 @@ using ElvaLix.Services;
 using ElvaLix.Views.Components;
 using ElvaLix.Views.Pages;
 using VelrevanModels;
-using VelrevanModels.FavHashTagModel;
-using VelrevanModels.FavTagModel;
-using VelrevanModels.GroupHashTagModel;
-using VelrevanModels.GroupTagModel;
-using VelrevanModels.LastKeywordsModel;
+using static VelrevanModels.FavHashTagModel;
+using static VelrevanModels.FavTagModel;
+using static VelrevanModels.GroupHashTagModel;
+using static VelrevanModels.GroupTagModel;
+using static VelrevanModels.LastKeywordsModel;
 
 namespace ElvaLix.Views.Pages;
 

@@ -85,7 +85,7 @@ namespace ElvaLix.Views.Pages
                                             // otherwise HashTags is stored as an empty string.
                                             if (desc.Contains('#'))
                                             {
-                                                string[] hashtags = API.YouTuber.GetHashTagsFromText(desc);
+                                                List<string> hashtags = API.YouTuber.GetHashTagsFromText(desc);
                                                 foreach (string tag in hashtags)
                                                 {
                                                     hashtag.Add(tag);

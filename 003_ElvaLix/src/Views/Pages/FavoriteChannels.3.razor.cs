@@ -3,16 +3,15 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using ElvaLix.API;
 using ElvaLix.Classes;
-using ElvaLix.Components.AdminComps;
 using ElvaLix.Services;
 using VelrevanModels;
-using VelrevanModels.ChannelVideosModel;
-using VelrevanModels.FavChannelModel;
-using VelrevanModels.FavHashTagModel;
-using VelrevanModels.FavTagModel;
-using VelrevanModels.GroupChannelModel;
-using VelrevanModels.GroupHashTagModel;
-using VelrevanModels.GroupTagModel;
+using static VelrevanModels.ChannelVideosModel;
+using static VelrevanModels.FavChannelModel;
+using static VelrevanModels.FavHashTagModel;
+using static VelrevanModels.FavTagModel;
+using static VelrevanModels.GroupChannelModel;
+using static VelrevanModels.GroupHashTagModel;
+using static VelrevanModels.GroupTagModel;
 using VideoInfo = ElvaLix.API.YouTuber.VideoInfo;
 
 namespace ElvaLix.Views.Pages

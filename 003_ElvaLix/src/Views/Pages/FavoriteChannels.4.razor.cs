@@ -1,11 +1,7 @@
 using Microsoft.AspNetCore.Components;
-using ElvaLix.API.YouTuber;
+using static ElvaLix.API.YouTuber;
 using ElvaLix.API;
-using ElvaLix.Resources.Strings;
-using ElvaLix.Resources.Themes;
 using ElvaLix.Services;
-using ElvaLix.Views.Pages.Modules;
-using WelrozoGPTApi;
 using VelrevanModels;
 using static Microsoft.Maui.ApplicationModel.Permissions;
 using Microsoft.JSInterop;

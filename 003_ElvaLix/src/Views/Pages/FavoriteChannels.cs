@@ -4,9 +4,7 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Components;
 using Microsoft.JSInterop;
 using ElvaLix.API;
-using ElvaLix.Service;
 using static VelrevanModels.FavChannelModel;
-using static VelrevanModels.FavGroupModel;
 
 namespace ElvaLix.Views.Pages
 {

@@ -1,19 +1,17 @@
 using Microsoft.AspNetCore.Components;
 using System.Collections.Generic;
-using ElvaLix.API.YouTuber;
-using ElvaLix.Helper;
+using static ElvaLix.API.YouTuber;
 using ElvaLix.Services;
 using ElvaLix.Views.Components;
 using VelrevanModels;
-using VelrevanModels.ChannelVideosModel;
-using VelrevanModels.FavChannelModel;
-using VelrevanModels.GroupChannelModel;
-using VelrevanModels.GroupHashTagModel;
-using VelrevanModels.GroupTagModel;
+using static VelrevanModels.ChannelVideosModel;
+using static VelrevanModels.FavChannelModel;
+using static VelrevanModels.GroupChannelModel;
+using static VelrevanModels.GroupHashTagModel;
+using static VelrevanModels.GroupTagModel;
 using YoutubeDLSharp;
 using static System.Net.Mime.MediaTypeNames;
 using static ElvaLix.Views.Pages.FavoriteChannels;
-using static ElvaLix.Views.Pages.UserGroupChannel;
 using Path = System.IO.Path;
 
 namespace ElvaLix.Views.Pages
@@ -22,7 +20,7 @@ namespace ElvaLix.Views.Pages
     public partial class FavoriteChannels : ComponentBase
     {
         private Optimize? optimize = new Optimize();
-        private Mode CurrentView = Mode.Thumbnail;
+        private Mode CurrentView = Mode.ShowGroups;
         private bool ShowVideos = false;
         private bool ShowKeywords = false;
         private bool ShowLoading = false;

@@ -1,10 +1,10 @@
 namespace ElvaLix.Views.Pages;
+using Microsoft.AspNetCore.Components;
 
 using Flurl.Http;
 using Microsoft.JSInterop;
-using VelrevanModels.GroupHashTagModel;
-using VelrevanModels.FavHashTagModel;
-using Globals = ElvaLix.Classes.Globals;
+using static VelrevanModels.GroupHashTagModel;
+using static VelrevanModels.FavHashTagModel;
 using Microsoft.AspNetCore.Components.Web;
 using ElvaLix.Services;
 using ElvaLix.Classes;

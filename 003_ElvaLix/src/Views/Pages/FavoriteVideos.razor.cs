@@ -12,13 +12,12 @@ using Microsoft.AspNetCore.Components.Routing;
 using Microsoft.AspNetCore.Components.Web;
 using ElvaLix.Views.Components;
 
-using ElvaLix.EarningService.Classes;
-using VelrevanModels.FavVideoModel;
-using VelrevanModels.GroupVideoModel;
-using VelrevanModels.GroupTagModel;
-using VelrevanModels.FavHashTagModel;
-using VelrevanModels.FavTagModel;
-using VelrevanModels.GroupHashTagModel;
+using static VelrevanModels.FavVideoModel;
+using static VelrevanModels.GroupVideoModel;
+using static VelrevanModels.GroupTagModel;
+using static VelrevanModels.FavHashTagModel;
+using static VelrevanModels.FavTagModel;
+using static VelrevanModels.GroupHashTagModel;
 using System.Linq;
 using Langu;
 

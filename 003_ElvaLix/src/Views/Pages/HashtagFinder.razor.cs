@@ -1,11 +1,9 @@
-using CommunityToolkit.Maui.Core.Extensions;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using System.Diagnostics.Contracts;
 using static ElvaLix.API.YouTuber;
-using static VelrevanModels.LastKeywordModel;
 
 namespace ElvaLix.Views.Pages;
 

@@ -9,6 +9,7 @@ using ElvaLix.Views.Components;
 using Microsoft.JSInterop;
 using System.Linq;
 using Microsoft.AspNetCore.Components.Web;
+using FocusEventArgs = Microsoft.AspNetCore.Components.Web.FocusEventArgs;
 namespace ElvaLix.Views.Pages;
 
 [Route("/")]

@@ -3,13 +3,10 @@ using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
-using ModelsLibrary;
 using System.Diagnostics;
 using System.Text.Json;
 using ElvaLix.Services;
 using VelrevanModels;
-using static ValteviaEssentials.Youtubeutility;
-using DashboardTab = VelrevanModels.DashboardTab;
 using Process = System.Diagnostics.Process;
 namespace ElvaLix.Views.Pages
 {

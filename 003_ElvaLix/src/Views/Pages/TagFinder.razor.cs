@@ -11,9 +11,9 @@ using ElvaLix.Classes;
 using ElvaLix.Services;
 using ElvaLix.Views.Components;
 using VelrevanModels;
-using VelrevanModels.FavTagModel;
-using VelrevanModels.GroupTagModel;
-using VelrevanModels.LastTagModel;
+using static VelrevanModels.FavTagModel;
+using static VelrevanModels.GroupTagModel;
+using static VelrevanModels.LastTagModel;
 
 namespace ElvaLix.Views.Pages;
 

@@ -8,12 +8,9 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
-using VelrevanModels.ChannelPageModel;
-using VelrevanModels.UploadVideoModel;
-using static VelrevanModels.ChannelPageModel.ChannelModel;
-using static VelrevanModels.ChannelPageModel.TagModel;
+using static VelrevanModels.ChannelPageModel;
+using static VelrevanModels.UploadVideoModel;
 using System.Net.Http;
-using Globals;
 namespace ElvaLix.Views.Pages
 {
     /// <summary>
@@ -93,7 +90,7 @@ namespace ElvaLix.Views.Pages
             IsDeleteReportBtnClicked = !IsDeleteReportBtnClicked;
             // The toast is shown only after the clear calls return. If ClearReport throws, the
             // modal stays open and no toast appears.
-            await JS.InvokeVoidAsync("addToast", Langu.Term("alert.deleted"), Langu.Term("alert.reportCleared"), "success");            
+            await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.deleted"), Globals.Langu.Term("alert.reportCleared"), "success");            
         }
         /// <summary>
         /// Sets the flag to false outright, so the close button and "No" always close the modal
@@ -128,7 +125,7 @@ namespace ElvaLix.Views.Pages
             builder.AddAttribute(3, "class", "d-flex align-items-center gap-2 py-1");
 
             builder.OpenElement(4, "button");
-            builder.AddAttribute(5, "title", Langu.Term("btn.collapseAndExpand"));
+            builder.AddAttribute(5, "title", Globals.Langu.Term("btn.collapseAndExpand"));
             builder.AddAttribute(6, "class", "btn btn-transparent m-0 p-0 border-0");
             builder.AddAttribute(7, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ToggleSidebar));
             builder.AddMarkupContent(8, "<img src=\"images/list.png\" width=\"40\" alt=\"image\" class=\"sidebar-toggle\">");
@@ -138,11 +135,11 @@ namespace ElvaLix.Views.Pages
             builder.OpenElement(10, "div");
             builder.OpenElement(11, "h4");
             builder.AddAttribute(12, "class", "mb-0");
-            builder.AddContent(13, Langu.Term("upload.upload"));
+            builder.AddContent(13, Globals.Langu.Term("upload.upload"));
             builder.CloseElement();
             builder.OpenElement(14, "span");
             builder.AddAttribute(15, "class", "sub-title");
-            builder.AddContent(16, Langu.Term("upload.uploadHeading"));
+            builder.AddContent(16, Globals.Langu.Term("upload.uploadHeading"));
             builder.CloseElement();
             builder.CloseElement();
             builder.CloseElement();
@@ -222,7 +219,7 @@ namespace ElvaLix.Views.Pages
                 builder.AddAttribute(42, "class", "not-found-strip");
                 builder.OpenElement(43, "h5");
                 builder.AddAttribute(44, "class", "not-found-text text-white mb-0");
-                builder.AddContent(45, Langu.Term("upload.noUploadsCurrently"));
+                builder.AddContent(45, Globals.Langu.Term("upload.noUploadsCurrently"));
                 builder.CloseElement();
                 builder.CloseElement();
                 builder.CloseElement();
@@ -238,10 +235,10 @@ namespace ElvaLix.Views.Pages
             builder.AddAttribute(47, "class", "d-flex gap-2 justify-content-end mt-2");
             builder.OpenElement(48, "button");
             builder.AddAttribute(49, "class", "btn btn-custom");
-            builder.AddAttribute(50, "title", Langu.Term("btn.deleteReport"));
+            builder.AddAttribute(50, "title", Globals.Langu.Term("btn.deleteReport"));
             builder.AddAttribute(51, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ToggleDeleteVideoPopup));
-            builder.AddAttribute(52, "onmouseover", EventCallback.Factory.Create<MouseEventArgs>(this, () => HandleMouseOver(Langu.Term("upload.clickToDeleteReport"))));
-            builder.AddContent(53, Langu.Term("btn.deleteReport"));
+            builder.AddAttribute(52, "onmouseover", EventCallback.Factory.Create<MouseEventArgs>(this, () => HandleMouseOver(Globals.Langu.Term("upload.clickToDeleteReport"))));
+            builder.AddContent(53, Globals.Langu.Term("btn.deleteReport"));
             builder.CloseElement();
             builder.CloseElement();
 
@@ -269,7 +266,7 @@ namespace ElvaLix.Views.Pages
             builder.AddAttribute(1, "scope", "col");
             builder.OpenElement(2, "div");
             builder.AddAttribute(3, "class", "upload-table-heading");
-            builder.AddContent(4, Langu.Term(termKey));
+            builder.AddContent(4, Globals.Langu.Term(termKey));
             builder.CloseElement();
             builder.CloseElement();
             builder.CloseRegion();
@@ -325,7 +322,7 @@ namespace ElvaLix.Views.Pages
             builder.OpenElement(15, "td");
             // A failed row shows the stored error name as its tooltip. A successful row shows a
             // localized success message.
-            builder.AddAttribute(16, "title", failed ? video.ErrorName : Langu.Term("upload.videoUploadedSuccessfully"));
+            builder.AddAttribute(16, "title", failed ? video.ErrorName : Globals.Langu.Term("upload.videoUploadedSuccessfully"));
             builder.OpenElement(17, "img");
             builder.AddAttribute(18, "src", failed ? "images/cross.png" : "images/checked.png");
             builder.AddAttribute(19, "width", "25");
@@ -342,7 +339,7 @@ namespace ElvaLix.Views.Pages
             // The link is built at render time from the base URL and the id, for example the
             // YouTube base URL followed by the value of YTVideoId.
             builder.AddAttribute(26, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => SeeVideo(baseUrl + platformVideoId)));
-            builder.AddAttribute(27, "onmouseover", EventCallback.Factory.Create<MouseEventArgs>(this, () => HandleMouseOver(Langu.Term("upload.clickToViewVideo"))));
+            builder.AddAttribute(27, "onmouseover", EventCallback.Factory.Create<MouseEventArgs>(this, () => HandleMouseOver(Globals.Langu.Term("upload.clickToViewVideo"))));
             builder.CloseElement();
             builder.CloseElement();
 
@@ -375,7 +372,7 @@ namespace ElvaLix.Views.Pages
             builder.OpenElement(13, "h5");
             builder.AddAttribute(14, "class", "modal-title");
             builder.AddAttribute(15, "id", "exampleModalLabel");
-            builder.AddContent(16, Langu.Term("btn.clearAll"));
+            builder.AddContent(16, Globals.Langu.Term("btn.clearAll"));
             builder.CloseElement();
             builder.OpenElement(17, "button");
             builder.AddAttribute(18, "type", "button");
@@ -397,7 +394,7 @@ namespace ElvaLix.Views.Pages
             builder.AddMarkupContent(28, "<img src=\"images/question-mark.png\" width=\"50\" class=\"top-0\" alt=\"image\">\n");
             builder.OpenElement(29, "p");
             builder.AddAttribute(30, "class", "mb-0");
-            builder.AddContent(31, Langu.Term("modal.doYouWantToClearReport"));
+            builder.AddContent(31, Globals.Langu.Term("modal.doYouWantToClearReport"));
             builder.CloseElement();
             builder.CloseElement();
             builder.CloseElement();
@@ -410,13 +407,13 @@ namespace ElvaLix.Views.Pages
             builder.AddAttribute(36, "class", "btn btn-secondary");
             builder.AddAttribute(37, "id", "close-modal");
             builder.AddAttribute(38, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, NoDelete_Click));
-            builder.AddContent(39, Langu.Term("btn.no"));
+            builder.AddContent(39, Globals.Langu.Term("btn.no"));
             builder.CloseElement();
             builder.OpenElement(40, "button");
             builder.AddAttribute(41, "type", "button");
             builder.AddAttribute(42, "class", "btn btn-danger");
             builder.AddAttribute(43, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, YesDelete_Click));
-            builder.AddContent(44, Langu.Term("btn.yes"));
+            builder.AddContent(44, Globals.Langu.Term("btn.yes"));
             builder.CloseElement();
             builder.CloseElement();
 

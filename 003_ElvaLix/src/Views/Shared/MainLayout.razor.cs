@@ -647,7 +647,7 @@ namespace ElvaLix.Views.Shared
         /// </summary>
         private void StartPendingTask()
         {
-            var count = Db.TaskMgr.GetTaskCount(TaskModel.Status.pending);
+            var count = Db.TaskMgr.GetTaskCount(TaskModel.Status.Pending);
             if (count > 0)
             {
                 ShowPendingTask = true;
