@@ -13,6 +13,7 @@ using Microsoft.AspNetCore.Components.WebView;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.FileProviders;
+using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 using Microsoft.Maui.Controls;
 
@@ -90,15 +91,16 @@ namespace Microsoft.AspNetCore.Components.WebView.Maui
 
         public void Start()
         {
-            var builder = WebApplication.CreateSlimBuilder();
-            builder.Logging.SetMinimumLevel(LogLevel.Warning);
-            builder.WebHost.UseUrls(_baseUri.GetLeftPart(UriPartial.Authority));
-            var web = builder.Build();
-            web.UseWebSockets();
-            web.Run(Serve);
             // A restarted instance may start while the one before still holds the address.
             for (int attempt = 0; ; attempt++)
             {
+                var builder = WebApplication.CreateSlimBuilder();
+                builder.Logging.SetMinimumLevel(LogLevel.Warning).AddFilter("Microsoft.Extensions.Hosting", LogLevel.None);
+                builder.WebHost.UseUrls(_baseUri.GetLeftPart(UriPartial.Authority));
+                builder.Services.AddSingleton<IHostLifetime, WindowLifetime>();
+                var web = builder.Build();
+                web.UseWebSockets();
+                web.Run(Serve);
                 try { web.StartAsync().GetAwaiter().GetResult(); break; }
                 catch (IOException) when (attempt < 40) { Thread.Sleep(250); }
             }
@@ -156,6 +158,13 @@ namespace Microsoft.AspNetCore.Components.WebView.Maui
                 }
             }
             catch (WebSocketException) { }
+        }
+
+        // The window, not the web server, decides when the process ends (a signal ends both).
+        class WindowLifetime : IHostLifetime
+        {
+            public Task WaitForStartAsync(CancellationToken cancellationToken) => Task.CompletedTask;
+            public Task StopAsync(CancellationToken cancellationToken) => Task.CompletedTask;
         }
 
         protected override void NavigateCore(Uri absoluteUri)

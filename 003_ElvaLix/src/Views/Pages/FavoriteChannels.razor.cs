@@ -16,7 +16,6 @@ using Path = System.IO.Path;
 
 namespace ElvaLix.Views.Pages
 {
-    [Route("/favoritechannels")]
     public partial class FavoriteChannels : ComponentBase
     {
         private Optimize? optimize = new Optimize();
