@@ -238,7 +238,8 @@ namespace ElvaLix.API
                 // The mobile browser user agent is sent with the form post to the hashtag
                 // generator.
                 _client.DefaultRequestHeaders.Add("User-Agent",  userAgent);
-                var res = await _client.PostAsync(URL, formContent);
+                using var proxyClient = new HttpClient(handler, false);
+                var res = await (proxy != null ? proxyClient : _client).PostAsync(URL, formContent);
                 // A non-success status is reported as null, the same as an exception, so callers
                 // cannot tell the two apart.
                 if (!res.IsSuccessStatusCode)

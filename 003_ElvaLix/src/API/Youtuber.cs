@@ -85,6 +85,14 @@ namespace ElvaLix.API
             ProxyServers = finalproxy;
             Lang = lang;
             Region = region;
+            // The proxy branches pick from this list.
+            ProxyServersList = new List<Proxy>();
+            var webProxy = CreateProxy();
+            if (webProxy != null)
+            {
+                var credentials = webProxy.Credentials as NetworkCredential;
+                ProxyServersList.Add(new Proxy { Host = webProxy.Address.Host, Port = webProxy.Address.Port, Login = credentials?.UserName, Password = credentials?.Password });
+            }
         }
         public YouTuber(UploadVideoModel.UploadedVideo upload, Accounts Channel)
         {
@@ -133,7 +141,7 @@ namespace ElvaLix.API
                 // Credentials are attached only when a password was parsed.
                 if (!string.IsNullOrEmpty(password))
                 {
-                    var credentials = new NetworkCredential(password, username);
+                    var credentials = new NetworkCredential(username, password);
                     webProxy.Credentials = credentials;
                 }
                 return webProxy;

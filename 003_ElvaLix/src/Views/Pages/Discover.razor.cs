@@ -318,7 +318,7 @@ public class Discover : ComponentBase
                 Keyword = Keyword
             });
 
-            var youTuber = new YouTuber(Globals.UseProxies, "", Globals.Lang, Globals.Region);
+            var youTuber = new YouTuber(Globals.UseProxies, Globals.ProxyAddress, Globals.Lang, Globals.Region);
             _videoList = await youTuber.GetVideosForKeyword(Keyword, maxresults);
 
             // When the first source returns nothing, the code falls back to yt-dlp. It then

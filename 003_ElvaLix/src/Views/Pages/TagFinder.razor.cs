@@ -316,7 +316,7 @@ public partial class TagFinder
             // This second instance is built with the proxy, language and region settings for the
             // video search and the per-video keyword lookups. The suggestion call above used the
             // default constructor.
-            youTuber = new YouTuber(Globals.UseProxies, "",
+            youTuber = new YouTuber(Globals.UseProxies, Globals.ProxyAddress,
                 Globals.Lang, Globals.Region);
 
             // Fetch video information for the given keyword
