@@ -110,19 +110,13 @@
         } catch (e) { console.error('closeThisContextMenu', e); }
     };
 
-    // A click elsewhere, Escape, scrolling or resizing closes an open menu. A click inside a menu
-    // is left to its own handler (which calls closeThisContextMenu), except on a link.
+    // A click elsewhere closes an open menu. A click inside a menu is left to its own handler
+    // (which calls closeThisContextMenu), except on a link.
     document.addEventListener('click', function (e) {
         var t = e.target instanceof Element ? e.target : null;
         var inMenu = t && t.closest('.contextmenu-ul');
         if (!inMenu || t.closest('a[href]')) hideAllMenus();
     }, true);
-    document.addEventListener('keydown', function (e) { if (e.key === 'Escape') hideAllMenus(); });
-    document.addEventListener('scroll', function (e) {
-        var t = e.target instanceof Element ? e.target : null;
-        if (!(t && t.closest('.contextmenu-ul'))) hideAllMenus();
-    }, true);
-    window.addEventListener('resize', hideAllMenus);
 
     // The app draws its own menus on right-click; the browser's menu stays for text fields only.
     document.addEventListener('contextmenu', function (e) {
@@ -150,12 +144,7 @@
     window.openUrl = function (url) {
         try {
             if (!url) return;
-            var w = window.open(String(url), '_blank');
-            if (w) {
-                try { w.opener = null; } catch (e) { /* cross-origin */ }
-            } else {
-                window.addToast('Pop-up blocked', String(url), 'warning');
-            }
+            window.open(String(url), '_blank');
         } catch (e) { console.error('openUrl', e); }
     };
 
@@ -346,7 +335,6 @@
             drawChart();
         } catch (e) { console.error('createChart', e); }
     };
-    window.addEventListener('resize', drawChart);
 
     // ---- Blazor error bar -----------------------------------------------------------------------
 
