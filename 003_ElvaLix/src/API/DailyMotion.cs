@@ -308,9 +308,9 @@ namespace ElvaLix.API
             var request = new FormUrlEncodedContent(new[]
             {
             new    KeyValuePair<string, string>("published", "true"),
-            new    KeyValuePair<string, string>("title",   System.Web.HttpUtility.UrlEncode(_uploadvideo.Title.Length > 255 ? _uploadvideo.Title.Substring(0, 255) : _uploadvideo.Title)),
-            new    KeyValuePair<string, string>("tags",   System.Web.HttpUtility.UrlEncode(tags.Length > 250 ? tags.Substring(0, 250) : tags)),
-            new    KeyValuePair<string, string>("description",   System.Web.HttpUtility.UrlEncode(_uploadvideo.Description.Length > 2500 ? _uploadvideo.Description.Substring(0, 2500) : _uploadvideo.Description)),
+            new    KeyValuePair<string, string>("title",   _uploadvideo.Title.Length > 255 ? _uploadvideo.Title.Substring(0, 255) : _uploadvideo.Title),
+            new    KeyValuePair<string, string>("tags",   tags.Length > 250 ? tags.Substring(0, 250) : tags),
+            new    KeyValuePair<string, string>("description",   _uploadvideo.Description.Length > 2500 ? _uploadvideo.Description.Substring(0, 2500) : _uploadvideo.Description),
             new    KeyValuePair<string, string>("is_created_for_kids", "true")
         });
 

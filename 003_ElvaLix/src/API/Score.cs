@@ -193,8 +193,7 @@ public class Score
                 score = score + 0;
                 recommendations.Add(Globals.Langu.Term("score.putSomeTags"));
             }
-
-            if (Tags.Length <= 150)
+            else if (Tags.Length <= 150)
             {
                 score = score + 3;
                 recommendations.Add(Globals.Langu.Term("score.addMoreTags"));

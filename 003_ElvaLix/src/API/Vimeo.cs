@@ -102,7 +102,7 @@ namespace ElvaLix.API
         public string RedirectUrl { get; set; }
         #endregion
 
-        HttpClient _client = Globals.Client;
+        HttpClient _client = new HttpClient();
         private string _videoId = string.Empty;
         public const string DefaultHostName = "https://api.vimeo.com";
 
@@ -195,8 +195,8 @@ namespace ElvaLix.API
             // ClientId and ClientSecret are checked above, so both parts of the credential are
             // non-empty here.
             var byteArray = System.Text.Encoding.UTF8.GetBytes(ClientId + ":" + ClientSecret);
-            // The Basic header is built from "ClientId:ClientSecret". It is set on the shared
-            // client, so it stays on every later request until another method replaces it.
+            // The Basic header is built from "ClientId:ClientSecret". It is set on this instance's
+            // own client, so it stays on its later requests until another method replaces it.
             _client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Basic", Convert.ToBase64String(byteArray));
             var response = await _client.PostAsync("https://api.vimeo.com/oauth/access_token", new FormUrlEncodedContent(parameters));
 
@@ -216,7 +216,7 @@ namespace ElvaLix.API
             {
                 throw new ArgumentException("Accesstoken cannot be null or empty", "Accesstoken");
             }
-            // Bearer replaces whatever Authorization the shared client held before, including the
+            // Bearer replaces whatever Authorization this client held before, including the
             // Basic header from the token exchange.
             _client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", Accesstoken);
             _client.DefaultRequestHeaders.Add("Accept", "application/vnd.vimeo.*+json;version=3.4");

@@ -329,31 +329,27 @@ namespace ElvaLix.API
 
                         for (int i = 0; i < totalChunks; i++)
                         {
-                            // Every chunk is a full 256 KB, so for the last chunk the computed
-                            // range end can pass the file length. For example, with a 600 KB file
-                            // the third chunk runs from byte 524288 up to byte 786431.
-                            long cnl = firstByte + chunkSize;
+                            // The last chunk ends at the file's end. For example, with a 600 KB
+                            // file the third chunk runs from byte 524288 up to byte 614399.
+                            long cnl = Math.Min(firstByte + chunkSize, totalContentLength);
                             long length = cnl - firstByte;
 
-                            // No file bytes are attached to this request. Only the headers
-                            // describe the range.
+                            // The chunk's file bytes go in the body, and Content-Range describes
+                            // their place in the file.
                             var chunkRequest = new HttpRequestMessage(HttpMethod.Put, locationHeader.AbsoluteUri);
                             chunkRequest.Headers.Authorization = new AuthenticationHeaderValue("Bearer", RefresToken);
 
-                            chunkRequest.Headers.Add("X-Upload-Content-Length", $"bytes {totalContentLength}-{firstByte}");
+                            byte[] chunk = new byte[length];
+                            fileStream.ReadExactly(chunk);
+                            chunkRequest.Content = new ByteArrayContent(chunk);
                             chunkRequest.Headers.Add("X-Upload-Content-Type", "video/*");
-                            chunkRequest.Headers.Add("X-Upload-Content-Range", $"bytes {firstByte}-{cnl - 1}/{totalContentLength}");
+                            chunkRequest.Content.Headers.ContentRange = new ContentRangeHeaderValue(firstByte, cnl - 1, totalContentLength);
 
 
                             var chunkResponse = await _client.SendAsync(chunkRequest);
 
-                            // The offset moves forward by a full chunk each pass, so after the
-                            // last chunk firstByte can exceed the file length.
                             firstByte += length;
 
-                            // Since firstByte can exceed the file length, the progress percentage
-                            // can go above 100 on the last chunk. With a 600 KB file it reaches
-                            // 128.
                             double cc = ((double)firstByte / (double)fileStream.Length) * 100;
                             Globals.PercentYouTubeUpload = cc;
 
@@ -365,6 +361,7 @@ namespace ElvaLix.API
                                 // Each successful chunk overwrites sresponse, so the value
                                 // returned is the id from the last successful response.
                                 sresponse = objResponseBody.id;
+                                videoId = sresponse;
                             }
                             else
                             {

@@ -22,7 +22,7 @@ namespace ElvaLix.Services
         public void NotifyStateChanged() => OnChange?.Invoke();
         public void StartPendingTask()
         {
-            Start_PendingTask();
+            Start_PendingTask?.Invoke();
         }
         public void AppendTags(List<string> tags)
         {
