@@ -38,7 +38,7 @@ namespace Microsoft.Maui.Platform
     public class FilePreferences : IPreferences
     {
         static readonly object Gate = new();
-        readonly string _path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
+        readonly string _path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create),
             Assembly.GetEntryAssembly()?.GetName().Name ?? "app", "preferences.json");
 
         JsonObject Load() => File.Exists(_path) ? JsonNode.Parse(File.ReadAllText(_path)) as JsonObject ?? new() : new();
@@ -170,11 +170,17 @@ namespace Microsoft.Maui.Platform
     // redirects itself and raising Navigating for each URL, so handlers see the redirect back.
     public static class WebViewDriver
     {
-        public static void Attach(WebView webView) => webView.PropertyChanged += async (_, e) =>
+        public static void Attach(WebView webView)
         {
-            if (e.PropertyName == WebView.SourceProperty.PropertyName && webView.Source is UrlWebViewSource source)
-                await Load(webView, source);
-        };
+            webView.PropertyChanged += async (_, e) =>
+            {
+                if (e.PropertyName == WebView.SourceProperty.PropertyName && webView.Source is UrlWebViewSource source)
+                    await Load(webView, source);
+            };
+            // The page may have set its Source already, in OnAppearing while its window was activated.
+            if (webView.Source is UrlWebViewSource current)
+                _ = Load(webView, current);
+        }
 
         static async Task Load(WebView webView, UrlWebViewSource source)
         {

@@ -124,7 +124,8 @@ namespace Microsoft.Maui.Platform
                     Environment.Exit(0);
                     break;
                 case nameof(IApplication.OpenWindow):
-                    OpenWindow();
+                    // The request's state names the window Application.OpenWindow was given.
+                    OpenWindow((args as Microsoft.Maui.Handlers.OpenWindowRequest)?.State);
                     break;
                 case nameof(IApplication.CloseWindow):
                     var window = (Controls.Window)args;
@@ -136,9 +137,9 @@ namespace Microsoft.Maui.Platform
         }
 
         // Creates the application's next window and shows its page.
-        public void OpenWindow()
+        public void OpenWindow(IPersistedState state = null)
         {
-            var window = (Controls.Window)((IApplication)VirtualView).CreateWindow(new ActivationState(MauiContext));
+            var window = (Controls.Window)((IApplication)VirtualView).CreateWindow(state == null ? new ActivationState(MauiContext) : new ActivationState(MauiContext, state));
             _windows.Add(window);
             ((IWindow)window).Created();
             ((IWindow)window).Activated();

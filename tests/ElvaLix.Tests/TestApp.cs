@@ -24,3 +24,6 @@ public static class TestApp
         return ctx;
     }
 }
+
+// The pages share the program's singletons (DB, services, Globals), as in the one running program.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]

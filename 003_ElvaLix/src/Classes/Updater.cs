@@ -207,7 +207,8 @@ namespace ElvaLix.Classes
 
             if (!File.Exists(Path.Combine(downloadFolder, "peldara.exe")))
             {
-                ZipFile.ExtractToDirectory(DownloadedFile, downloadFolder);
+                // The installer a previous update started may still be there; the new one replaces it.
+                ZipFile.ExtractToDirectory(DownloadedFile, downloadFolder, true);
             }
             ReadyToInstall = false;
 

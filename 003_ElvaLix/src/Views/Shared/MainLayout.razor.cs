@@ -198,10 +198,10 @@ namespace ElvaLix.Views.Shared
             IsEntreLicenseScreen = true;
         }
         /// <summary>
-        /// async void because it is bound directly as a click handler. Failures from the licence
-        /// call are caught here and shown as a toast, since nothing awaits this method.
+        /// Returns a Task so the click handler re-renders once the licence reply is handled.
+        /// Failures from the licence call are caught here and shown as a toast.
         /// </summary>
-        private async void ActivatePaidVersion()
+        private async Task ActivatePaidVersion()
         {
             // Clears the server-side email message from any earlier attempt before trying again.
             CustEmailMessage = string.Empty;
