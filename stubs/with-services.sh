@@ -74,5 +74,5 @@ NO_PROXY=127.0.0.1,localhost no_proxy=127.0.0.1,localhost \
 SSL_CERT_FILE=$bundle CURL_CA_BUNDLE=$bundle STUBS_STATE=$state "$@"
 rc=$?
 # A program that restarts itself (starts its own file again, then quits) still needs the stand-in.
-case $1 in */*) while pgrep -f -- "$(readlink -f "$1")" >/dev/null; do sleep 1; done ;; esac
+case $1 in */*) while pgrep -x -f -- "$(readlink -f "$1")" >/dev/null; do sleep 1; done ;; esac
 exit $rc

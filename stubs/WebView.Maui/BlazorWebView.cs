@@ -177,7 +177,8 @@ namespace Microsoft.AspNetCore.Components.WebView.Maui
             if (socket?.State != WebSocketState.Open)
                 return;
             _sendLock.Wait();
-            try { socket.SendAsync(Encoding.UTF8.GetBytes(message), WebSocketMessageType.Text, true, CancellationToken.None).GetAwaiter().GetResult(); }
+            // Sent off the renderer's thread: a send that does not finish at once resumes there.
+            try { Task.Run(() => socket.SendAsync(Encoding.UTF8.GetBytes(message), WebSocketMessageType.Text, true, CancellationToken.None)).GetAwaiter().GetResult(); }
             catch (WebSocketException) { }
             finally { _sendLock.Release(); }
         }

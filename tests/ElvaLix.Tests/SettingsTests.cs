@@ -25,15 +25,12 @@ public class SettingsTests : IDisposable
 {
     readonly BunitContext ctx = TestApp.NewContext();
     readonly DBManager db = TestApp.Services.GetRequiredService<DBManager>();
-    readonly AppStateService state = TestApp.Services.GetRequiredService<AppStateService>();
+    readonly AppStateService state;
     readonly Application app = (Application)TestApp.Services.GetRequiredService<IApplication>();
 
     public SettingsTests()
     {
-        // Optimize panels that other tests rendered never unsubscribe; their re-render from this
-        // test's thread would throw, so the shared service starts without them.
-        typeof(OptimizeDataBindService).GetField(nameof(OptimizeDataBindService.OnChange), BindingFlags.Instance | BindingFlags.NonPublic)!
-            .SetValue(TestApp.Services.GetRequiredService<OptimizeDataBindService>(), null);
+        state = ctx.Services.GetRequiredService<AppStateService>();
     }
 
     public void Dispose()

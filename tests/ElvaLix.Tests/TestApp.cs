@@ -1,5 +1,9 @@
 using Bunit;
+using ElvaLix.Services;
 using Microsoft.Maui.Platform;
+
+// The pages share the program's singletons (DB, services, Globals), as in the one running program.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
 namespace ElvaLix.Tests;
 
@@ -20,10 +24,10 @@ public static class TestApp
         var ctx = new BunitContext();
         ctx.JSInterop.Mode = JSRuntimeMode.Loose;
         ctx.Services.AddFallbackServiceProvider(Services);
+        // A window of its own: the panels of earlier contexts, which never unsubscribe, don't hear it.
+        ctx.Services.AddSingleton(new AppStateService());
+        ctx.Services.AddSingleton(new OptimizeDataBindService());
         Globals.Langu ??= new Langu.Langu("en");
         return ctx;
     }
 }
-
-// The pages share the program's singletons (DB, services, Globals), as in the one running program.
-[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]

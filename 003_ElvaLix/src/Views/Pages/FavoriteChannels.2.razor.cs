@@ -50,7 +50,7 @@ namespace ElvaLix.Views.Pages
                                         foreach (var data in videoinfo.items)
                                         {
                                             string title = data.snippet.title;
-                                            DateTime date = Convert.ToDateTime(data.snippet.publishedAd);
+                                            DateTime date = Convert.ToDateTime(data.snippet.publishedAt);
                                             string desc = data.snippet.description;
                                             string thmb = data.snippet.thumbnails.medium.url;
                                             VelrevanModels.ChannelVideosModel.ChannelVideo video = new VelrevanModels.ChannelVideosModel.ChannelVideo()
@@ -62,6 +62,7 @@ namespace ElvaLix.Views.Pages
                                                 Description = desc,
                                                 Thumbnail = thmb,
                                                 ChannelID = channel.ChannelId,
+                                                FavChannelID = channel.GroupID,
                                                 ViewCount = data.statistics.viewCount,
                                                 LikeCount = data.statistics.likeCount,
                                                 CommentCount = data.statistics.commentCount,

@@ -199,7 +199,7 @@ namespace ElvaLix.Views.Pages
 
             // The videos are deleted by this channel's ID within the current group, before the
             // channel row is removed.
-            Db.ChannelVideosMgr.DeleteChannelVideos(_favChannel.ID.ToString(), _groupId);
+            Db.ChannelVideosMgr.DeleteChannelVideos(_favChannel.ChannelId, _groupId);
             Db.FavChannelMgr.Delete(_favChannel.ID);
             FavChannels.Remove(_favChannel);
 

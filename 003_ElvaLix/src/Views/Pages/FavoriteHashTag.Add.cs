@@ -101,6 +101,7 @@ public partial class FavoriteHashtag : LayoutComponentBase
         // table updates without reloading.
         ListGroups.Remove(_group);
         Db.GroupHashTagMgr.Delete(_group.Id);
+        Db.FavHashTagMgr.DeleteGroupHashtag(_group.Id);
         ShowLoading = false;
         // Switches back to the group list. _group is reset so a later confirm cannot reuse the
         // deleted group.

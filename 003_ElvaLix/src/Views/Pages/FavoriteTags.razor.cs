@@ -173,9 +173,9 @@ namespace ElvaLix.Views.Pages
             // Equals. It only removes an entry when _group is the same instance that sits in
             // ListGroups, which holds when it was set from the row's button in BtnDeleteGroup.
             ListGroups.Remove(_group);
-            // Only the group row is deleted here. Whatever happens to that group's FavTag rows
-            // depends on DBManager and is not handled on this page.
+            // The group row is deleted together with its FavTag rows.
             Db.GroupTagMgr.Delete(_group.Id);
+            Db.FavTagMgr.DeleteGroupTag(_group.Id);
 
             ShowLoading = false;
             ShowTags = false;

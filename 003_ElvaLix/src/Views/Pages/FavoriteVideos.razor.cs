@@ -240,9 +240,9 @@ namespace ElvaLix.Views.Pages
                     YouTuber yt = new YouTuber();
 
                     // With no "http" in the input, the text is taken as a bare video ID. Only
-                    // ASCII letters and digits pass this pattern, so any other character shows the
-                    // invalid-ID toast.
-                    string pattern = @"^[a-zA-Z0-9]+$";
+                    // ASCII letters, digits, '-' and '_' pass this pattern, so any other character
+                    // shows the invalid-ID toast.
+                    string pattern = @"^[a-zA-Z0-9_-]+$";
                     Regex rg = new Regex(pattern);
                     bool matches = rg.IsMatch(videoUrl);
                     if (matches)
