@@ -37,8 +37,7 @@ public class LastHashtagModel
 
     /// <summary>
     /// Returns the affected row count. Insert sets ID on the object; the update path matches on the
-    /// object's ID, not on Hashtag, so an existing hashtag only refreshes if the caller passes its
-    /// stored ID.
+    /// object's ID, so an existing hashtag first takes its stored ID.
     /// </summary>
     public int Add(LastHashtag lastHashtag)
     {
@@ -49,6 +48,7 @@ public class LastHashtagModel
         }
         else
         {
+            lastHashtag.ID = DbConn.ExecuteScalar<int>("SELECT ID FROM lasthashtag WHERE hashtag = ?", lastHashtag.Hashtag);
             lastHashtag.AddedOn = DateTime.Now.ToString("yyyy-MM-dd");
             return DbConn.Update(lastHashtag);
         }

@@ -36,8 +36,8 @@ public class LastKeywordsModel
     }
 
     /// <summary>
-    /// Returns the affected row count. The update path matches on ID, not on Keyword, so a repeated
-    /// keyword with ID 0 changes no row and returns 0.
+    /// Returns the affected row count. A repeated keyword takes the stored row's ID, so the update
+    /// refreshes that row's AddedOn.
     /// </summary>
     public int Add(LastKeyword lastKeyword)
     {
@@ -48,6 +48,7 @@ public class LastKeywordsModel
         }
         else
         {
+            lastKeyword.ID = DbConn.ExecuteScalar<int>("SELECT ID FROM lastkeyword WHERE keyword=?", lastKeyword.Keyword);
             lastKeyword.AddedOn = DateTime.Now.ToString("yyyy-MM-dd");
             return DbConn.Update(lastKeyword);
         }

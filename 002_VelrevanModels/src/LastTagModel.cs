@@ -36,8 +36,8 @@ public class LastTagModel
     }
 
     /// <summary>
-    /// Returns the affected row count. The update path matches by ID, so refreshing an existing tag
-    /// needs its stored ID; with ID 0 nothing is written.
+    /// Returns the affected row count. The update path matches by ID, so an existing tag first
+    /// takes its stored ID.
     /// </summary>
     public int Add(LastTag lastTag)
     {
@@ -48,6 +48,7 @@ public class LastTagModel
         }
         else
         {
+            lastTag.ID = DbConn.ExecuteScalar<int>("SELECT ID FROM lasttag WHERE tag = ?", lastTag.Tag);
             lastTag.AddedOn = DateTime.Now.ToString("yyyy-MM-dd");
             return DbConn.Update(lastTag);
         }

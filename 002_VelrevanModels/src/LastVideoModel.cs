@@ -38,8 +38,8 @@ public class LastVideoModel
     }
 
     /// <summary>
-    /// Returns the affected row count. An already known URL is updated by the object's ID, so the
-    /// caller must carry the stored ID.
+    /// Returns the affected row count. An already known URL is updated by the object's ID, which it
+    /// first takes from the stored row.
     /// </summary>
     public int Add(LastVideo lastVideo)
     {
@@ -50,6 +50,7 @@ public class LastVideoModel
         }
         else
         {
+            lastVideo.ID = DbConn.ExecuteScalar<int>("SELECT ID FROM lastvideo WHERE videourl=?", lastVideo.VideoURL);
             lastVideo.AddedOn = DateTime.Now.ToString("yyyy-MM-dd");
             return DbConn.Update(lastVideo);
         }

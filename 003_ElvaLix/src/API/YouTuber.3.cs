@@ -39,8 +39,8 @@ namespace ElvaLix.API
 
             foreach (KeyValuePair<string, string> parameter in parameters)
             {
-                // Keys and values are appended as given, so they must already be URL-safe.
-                uri += "&" + parameter.Key + "=" + parameter.Value;
+                // Keys are appended as given; values are URL-encoded, so a keyword may hold "#" or "&".
+                uri += "&" + parameter.Key + "=" + Uri.EscapeDataString(parameter.Value);
             }
 
             try

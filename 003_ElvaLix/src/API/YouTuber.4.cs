@@ -25,9 +25,9 @@ namespace ElvaLix.API
             var restUrl = $"{str}?part=snippet&maxResults={qty}&pageToken={nextPageToken}&key={yApiKey}";
             foreach (var param in parameters)
             {
-                // Parameter keys and values are appended as given, so callers must pass them
-                // already URL-encoded.
-                restUrl += "&" + param.Key + "=" + param.Value;
+                // Parameter keys are appended as given; values are URL-encoded, as on the first
+                // page.
+                restUrl += "&" + param.Key + "=" + Uri.EscapeDataString(param.Value);
             }
             try
             {

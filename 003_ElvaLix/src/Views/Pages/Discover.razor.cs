@@ -161,7 +161,7 @@ public class Discover : ComponentBase
         }
         else if (YouTuber.CurrentSearchedList.Count > 1)
         {
-            VideoList = YouTuber.CurrentSearchedList;
+            VideoList = _videoList = YouTuber.CurrentSearchedList;
             Keyword = YouTuber.CurrentSearchedKeyword;
             NoOfVideos = YouTuber.CurrentSearchedVdoCount;
             GetAudienceSentiment();
@@ -375,12 +375,12 @@ public class Discover : ComponentBase
     }
     /// <summary>
     /// This computes per-video averages, total-based ratios, a sentiment bucket and
-    /// ranking-difficulty colours from VideoList. It also clears ShowLoading, which ends the
-    /// spinner that FindVideos started.
+    /// ranking-difficulty colours from VideoList, when it holds any video. It also clears
+    /// ShowLoading, which ends the spinner that FindVideos started.
     /// </summary>
     void GetAudienceSentiment()
     {
-        if (VideoList != null)
+        if (VideoList != null && VideoList.Count > 0)
         {
             int vidCount = 0;
             long likeCount = 0;
@@ -407,10 +407,10 @@ public class Discover : ComponentBase
 
             // Views-to-likes uses the totals, not the averages. Example: 90,000 total views and
             // 3,000 total likes give "30:1".
-            var avvpl = Ratio(Convert.ToInt32(viewCount), Convert.ToInt32(likeCount));
+            var avvpl = Ratio(viewCount, likeCount);
             AvgViewsToLikes = avvpl > 0 ? avvpl.ToString() + ":" + 1.ToString() : "0";
 
-            var avvpc = Ratio(Convert.ToInt32(viewCount), Convert.ToInt32(commentCount));
+            var avvpc = Ratio(viewCount, commentCount);
             AvgViewsToComments = avvpc > 0 ? avvpc.ToString() + ":" + 1.ToString() : "0";
 
             // Sentiment is the sum of average comments and average likes, as a percentage of
@@ -505,9 +505,8 @@ public class Discover : ComponentBase
             {
                 LastProgressColor = "color-red";
             }
-
-            ShowLoading = false;
         }
+        ShowLoading = false;
     }
 
     /// <summary>
@@ -650,10 +649,10 @@ public class Discover : ComponentBase
     /// Integer division truncates, for example 250 / 100 gives 2. When b is 0 the numerator is
     /// returned unchanged, so 500 views with 0 likes reads as "500:1".
     /// </summary>
-    public int Ratio(int a, int b)
+    public long Ratio(long a, long b)
     {
         if (b != 0)
-            return (int)(a / b);
+            return a / b;
         else
             return a;
     }
@@ -1828,7 +1827,7 @@ public class Discover : ComponentBase
         // The ratio is computed per video during rendering and stored in a shared field.
         // RenderStat reads it right after, before the next video overwrites it. Example: 12,000
         // views and 300 likes give "40:1".
-        var viewsToLikesRatio = Ratio(Convert.ToInt32(video.ViewCount), Convert.ToInt32(video.NumLikes));
+        var viewsToLikesRatio = Ratio(video.ViewCount, video.NumLikes);
         // A ratio of 0 shows as "0" rather than "0:1". Ratio gives 0 when views are fewer than
         // likes.
         ViewsToLikes = viewsToLikesRatio > 0 ? viewsToLikesRatio.ToString() + ":" + 1.ToString() : "0";

@@ -94,9 +94,9 @@ public class HashtagFinder : ComponentBase
         // Runs on oninput, before the onchange binder on the same select writes MaxResult.
         if (Globals.ProdCode == Globals.SOFTWARE_VARIANT.TRJFREE.ToString().ToLower())
         {
-            // On the free variant, picking 10, 15 or 20 resets the count to 5 and opens the
-            // upgrade popup. The 30, 40 and 50 options also send "20", so they hit this check too.
-            if (eventArgs.Value.ToString() == "10" || eventArgs.Value.ToString() == "15" || eventArgs.Value.ToString() == "20")
+            // On the free variant, picking 10, 15, 20, 30, 40 or 50 resets the count to 5 and opens
+            // the upgrade popup.
+            if (eventArgs.Value.ToString() == "10" || eventArgs.Value.ToString() == "15" || eventArgs.Value.ToString() == "20" || eventArgs.Value.ToString() == "30" || eventArgs.Value.ToString() == "40" || eventArgs.Value.ToString() == "50")
             {
                 MaxResult = 5;
                 StateHasChanged();
@@ -287,10 +287,11 @@ public class HashtagFinder : ComponentBase
         int maxResult = Convert.ToInt32(MaxResult);
         // A second client is built with proxy, language and region settings for the video search.
         // The suggestion call above uses a default client.
-        API.YouTuber youtuber = new API.YouTuber(Globals.UseProxies, "", Globals.Lang, Globals.Region);
-        // maxResult comes from the select. The 30, 40 and 50 options all send 20, so at most 20
-        // videos are requested.
+        API.YouTuber youtuber = new API.YouTuber(Globals.UseProxies, Globals.ProxyAddress, Globals.Lang, Globals.Region);
+        // maxResult comes from the select.
         var list = await youtuber.GetVideosForKeyword(keyword, maxResult);
+        // Each search collects into a new list, which the static FoundVdoHashtag shares.
+        ListVdoHashtags = API.YouTuber.FoundVdoHashtag = new List<string>();
         foreach (var item in list)
         {
             // Hashtags are read from each item's SearchPhrase. Items with none add nothing.
@@ -299,10 +300,6 @@ public class HashtagFinder : ComponentBase
             foreach (var vdoHashtag in videoTags)
             {
                 ListVdoHashtags.Add(vdoHashtag);
-                // After a restore, ListVdoHashtags and FoundVdoHashtag are one list. Adding again
-                // here would record every video hashtag twice in it.
-                if (!ReferenceEquals(ListVdoHashtags, API.YouTuber.FoundVdoHashtag))
-                    API.YouTuber.FoundVdoHashtag.Add(vdoHashtag);
             }
         }
         return true;
@@ -617,18 +614,16 @@ public class HashtagFinder : ComponentBase
         // Parses the posted option value as an int. The option values are all numeric strings.
         builder.AddAttribute(49, "onchange", EventCallback.Factory.CreateBinder(this, new Action<int>(value => MaxResult = value), MaxResult));
         builder.SetUpdatesAttributeName("value");
-        // Value is what the binder parses into MaxResult, and Text is what the user sees. Several
-        // labels share a value, for example "30" posts "20".
+        // Value is what the binder parses into MaxResult, and Text is what the user sees.
         var videoOptions = new (string Value, string Text, bool Selected)[]
         {
-            ("5", "5", true),
             ("5", "5", true),
             ("10", "10", false),
             ("15", "15", false),
             ("20", "20", false),
-            ("20", "30", false),
-            ("20", "40", false),
-            ("20", "50", false)
+            ("30", "30", false),
+            ("40", "40", false),
+            ("50", "50", false)
         };
         foreach (var option in videoOptions)
         {

@@ -196,15 +196,15 @@ public partial class TagFinder
 
 
     /// <summary>
-    /// Free users may only analyze 5 videos. Picking 10, 15 or 20 resets MaxResult to 5 and opens
-    /// the upgrade popup, while other variants keep their choice.
+    /// Free users may only analyze 5 videos. Picking 10, 15, 20, 30, 40 or 50 resets MaxResult to
+    /// 5 and opens the upgrade popup, while other variants keep their choice.
     /// </summary>
     private void HandleSelectionChange(ChangeEventArgs eventArgs)
     {
         if (Globals.ProdCode == Globals.SOFTWARE_VARIANT.TRJFREE.ToString().ToLower())
         {
             var selectedValue = eventArgs.Value.ToString();
-            if (selectedValue == "10" || selectedValue == "15" || selectedValue == "20")
+            if (selectedValue == "10" || selectedValue == "15" || selectedValue == "20" || selectedValue == "30" || selectedValue == "40" || selectedValue == "50")
             {
                 MaxResult = 5;
                 StateHasChanged();
@@ -330,7 +330,8 @@ public partial class TagFinder
                 var ytdlpYoutuber = new YouTubeDLP();
                 videos = await ytdlpYoutuber.GetVideosForKeyword(keyword, maxresults);
             }
-            // Retrieve keywords for each video
+            // Retrieve keywords for each video, into a new list that the static FoundVdoTags shares
+            ListVdoTags = YouTuber.FoundVdoTags = new List<string?>();
             if (videos.Count > 0)
             {
                 foreach (var video in videos)
@@ -340,10 +341,7 @@ public partial class TagFinder
                     // Add keywords to the list
                     foreach (var kw in keywords)
                     {
-                        // Tags are appended, not replaced, and the static FoundVdoTags keeps
-                        // growing across searches until ClearResult empties ListVdoTags.
                         ListVdoTags.Add(kw);
-                        YouTuber.FoundVdoTags.Add(kw);
                     }
                 }
             }
