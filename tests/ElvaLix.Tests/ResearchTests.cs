@@ -314,4 +314,28 @@ public class ResearchTests
         Assert.Single(Db.LastHashtagMgr.GetHashtag(today), h => h.Hashtag == name);
         Assert.Single(Db.LastVideoMgr.DbConn.Query<LastVideoModel.LastVideo>("SELECT * FROM lastvideo WHERE videourl = ? AND AddedOn = ?", name, today.ToString("yyyy-MM-dd")), v => v.VideoTitle == "new");
     }
+
+    [Fact]
+    public async Task FreeEditionCountPickedInDiscoverAndTheFindersSnapsBackToFive()
+    {
+        Globals.ProdCode = Globals.SOFTWARE_VARIANT.TRJFREE.ToString().ToLower();
+        try
+        {
+            using var ctx = TestApp.NewContext();
+            async Task<string> PickTen<T>() where T : IComponent
+            {
+                var cut = ctx.Render<T>();
+                // A browser raises input, then change, for one pick.
+                await cut.Find("#no-video").InputAsync(new ChangeEventArgs { Value = "10" });
+                await cut.Find("#no-video").ChangeAsync(new ChangeEventArgs { Value = "10" });
+                return cut.Find("#no-video").GetAttribute("value")!;
+            }
+            Assert.Equal(new[] { "5", "5", "5" }, new[] { await PickTen<Discover>(), await PickTen<TagFinder>(), await PickTen<HashtagFinder>() });
+            Assert.True(ctx.Services.GetRequiredService<AppStateService>().IsUpgradedPopup);
+        }
+        finally
+        {
+            Globals.ProdCode = Globals.SOFTWARE_VARIANT.TRJ6PRO.ToString().ToLower();
+        }
+    }
 }

@@ -250,8 +250,7 @@ public class Discover : ComponentBase
 
     /// <summary>
     /// In the free variant, choosing any count other than 5 snaps the selection back to 5 and opens
-    /// the upgrade popup. This handler runs on input, separately from the change binder that sets
-    /// VideoCount.
+    /// the upgrade popup. This handler runs on change, after the input binder that sets VideoCount.
     /// </summary>
     private void HandleSelectionChange(ChangeEventArgs eventArgs)
     {
@@ -1458,11 +1457,11 @@ public class Discover : ComponentBase
         builder.AddAttribute(65, "name", "txtNoVideo");
         builder.AddAttribute(66, "class", "form-select");
         builder.AddAttribute(67, "id", "no-video");
-        builder.AddAttribute(68, "oninput", EventCallback.Factory.Create<ChangeEventArgs>(this, HandleSelectionChange));
+        builder.AddAttribute(68, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, HandleSelectionChange));
         builder.AddAttribute(69, "onmouseover", OnHover("discover.selectTheNumberOfVdeos"));
         builder.AddAttribute(70, "value", BindConverter.FormatValue(VideoCount));
         // The select binds as an int, so every option value must parse as a number.
-        builder.AddAttribute(71, "onchange", EventCallback.Factory.CreateBinder(this, (int value) => VideoCount = value, VideoCount));
+        builder.AddAttribute(71, "oninput", EventCallback.Factory.CreateBinder(this, (int value) => VideoCount = value, VideoCount));
         builder.SetUpdatesAttributeName("value");
         builder.OpenRegion(72);
         RenderOptions(builder, ("5", "5"), ("10", "10"), ("25", "25"), ("50", "50"), ("75", "75"), ("100", "100"));

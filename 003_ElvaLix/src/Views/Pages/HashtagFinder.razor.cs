@@ -91,7 +91,7 @@ public class HashtagFinder : ComponentBase
     }
     private void HandleSelectionChange(ChangeEventArgs eventArgs)
     {
-        // Runs on oninput, before the onchange binder on the same select writes MaxResult.
+        // Runs on onchange, after the oninput binder on the same select has written MaxResult.
         if (Globals.ProdCode == Globals.SOFTWARE_VARIANT.TRJFREE.ToString().ToLower())
         {
             // On the free variant, picking 10, 15, 20, 30, 40 or 50 resets the count to 5 and opens
@@ -608,11 +608,11 @@ public class HashtagFinder : ComponentBase
         builder.AddAttribute(43, "name", "txtNoVideo");
         builder.AddAttribute(44, "class", "form-select");
         builder.AddAttribute(45, "id", "no-video");
-        builder.AddAttribute(46, "oninput", EventCallback.Factory.Create<ChangeEventArgs>(this, HandleSelectionChange));
+        builder.AddAttribute(46, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, HandleSelectionChange));
         builder.AddAttribute(47, "onmouseover", EventCallback.Factory.Create<MouseEventArgs>(this, () => HandleMouseOver(Globals.Langu.Term("hashtag.selectNumberofVideos"))));
         builder.AddAttribute(48, "value", BindConverter.FormatValue(MaxResult));
         // Parses the posted option value as an int. The option values are all numeric strings.
-        builder.AddAttribute(49, "onchange", EventCallback.Factory.CreateBinder(this, new Action<int>(value => MaxResult = value), MaxResult));
+        builder.AddAttribute(49, "oninput", EventCallback.Factory.CreateBinder(this, new Action<int>(value => MaxResult = value), MaxResult));
         builder.SetUpdatesAttributeName("value");
         // Value is what the binder parses into MaxResult, and Text is what the user sees.
         var videoOptions = new (string Value, string Text, bool Selected)[]
