@@ -1,4 +1,5 @@
 using Bunit;
+using ElvaLix.Services;
 using Microsoft.AspNetCore.Components.WebView.Maui;
 using Xunit;
 
@@ -20,6 +21,18 @@ public class StartTests
         main.WaitForAssertion(() => Assert.Contains("Menu options", main.Markup));
         Assert.Contains("sidebar", main.Markup);
         Assert.Contains("optimize-area", main.Markup);
+    }
+
+    [Fact]
+    public async Task ClosedLayoutStopsListeningToTheSharedState()
+    {
+        var ctx = TestApp.NewContext();
+        var state = ctx.Services.GetRequiredService<AppStateService>();
+        var main = ctx.Render<Main>();
+        main.WaitForAssertion(() => Assert.Contains("Menu options", main.Markup));
+        await ctx.DisposeAsync();
+        state.NotifyHoverChanged("hover");
+        state.NotifyStateChanged();
     }
 
     [Fact]

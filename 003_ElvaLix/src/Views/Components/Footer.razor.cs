@@ -7,7 +7,7 @@ using ElvaLix.Services;
 using VelrevanModels;
 
 namespace ElvaLix.Views.Components;
-public class Footer : ComponentBase
+public class Footer : ComponentBase, IDisposable
 {
     [Inject] private OptimizeDataBindService OptimizeDataBindService { get; set; }
     [Inject] private AppStateService AppStateService { get; set; }

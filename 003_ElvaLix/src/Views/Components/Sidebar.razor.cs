@@ -10,7 +10,7 @@ using VelrevanModels;
 
 namespace ElvaLix.Views.Components
 {
-    public class Sidebar : ComponentBase
+    public class Sidebar : ComponentBase, IDisposable
     {
         [Inject]
         private OptimizeDataBindService OptimizeDataBindService { get; set; }

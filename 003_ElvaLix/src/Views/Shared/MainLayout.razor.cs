@@ -16,7 +16,7 @@ namespace ElvaLix.Views.Shared
     /// and it draws every app-level dialog on top of them: licence entry, licence problem, free key
     /// sent, upgrade, pending uploads, lost connection, update, and the two older-edition dialogs.
     /// </summary>
-    public class MainLayout : LayoutComponentBase
+    public class MainLayout : LayoutComponentBase, IDisposable
     {
         /// <summary>
         /// Scope attribute added to every element this layout renders, so scoped CSS selectors for
