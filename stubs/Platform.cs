@@ -30,9 +30,6 @@ namespace Microsoft.Maui.Platform
 
         static void SetDefault(Type type, string method, object implementation) =>
             type.GetMethod(method, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public)!.Invoke(null, new[] { implementation });
-
-        internal static bool IsAppearingSent(this Page page) =>
-            (bool)(typeof(Page).GetProperty("HasAppeared", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(page) ?? false);
     }
 
     public class FilePreferences : IPreferences

@@ -154,8 +154,6 @@ namespace Microsoft.Maui.Platform
                 blazorWebView.Start(MauiContext.Services);
             else if (content is WebView webView)
                 WebViewDriver.Attach(webView);
-            if (page != null && !page.IsAppearingSent())
-                typeof(Page).GetMethod("SendAppearing", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.Invoke(page, null);
         }
     }
 }
