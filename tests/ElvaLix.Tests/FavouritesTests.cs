@@ -251,16 +251,18 @@ public class FavouritesTests
             Act(cut, () => { cut.Find(".btn-custom-search").Click(); });
             Assert.Equal(new[] { stored[2].Title }, cut.FindAll(".discover-detail-sec h5").Select(h => h.TextContent));
 
-            // Tags and hashtags of the video, each with its menu.
+            // Tags and hashtags of the video as stored (no leading space, no blank chip), each with its menu.
             Act(cut, () => Button(cut, T("context.viewKeywords")).Click());
             cut.WaitForAssertion(() => Assert.Contains("lasagna", cut.Find("#fav-vid-right").TextContent));
-            Act(cut, () => cut.FindAll("#fav-vid-right ul.contextmenu-ul").First().QuerySelectorAll(".contextmenu-ul-sub li").Single(li => li.TextContent.Trim() == tagGroup).Click());
+            var tagMenus = cut.FindAll("#fav-vid-right ul.contextmenu-ul").Where(u => u.Id.StartsWith("favvideotagsmenu-")).ToList();
+            Assert.Equal(stored[2].Keywords!.Split(", ", StringSplitOptions.RemoveEmptyEntries), tagMenus.Select(u => u.Id["favvideotagsmenu-".Length..]));
+            Act(cut, () => cut.FindAll("ul.contextmenu-ul").First(u => u.Id == tagMenus[1].Id).QuerySelectorAll(".contextmenu-ul-sub li").Single(li => li.TextContent.Trim() == tagGroup).Click());
             int tagGroupId = GroupId(tagGroup);
-            Assert.Single(Db.FavTagMgr.GetList(tagGroupId));
-            var hashtagMenu = cut.FindAll("#fav-vid-right ul.contextmenu-ul").First(u => u.Id.StartsWith("favvideohashtagsmenu-"));
+            Assert.Equal("bolognese sauce", Db.FavTagMgr.GetList(tagGroupId).Single().Tag);
+            var hashtagMenu = cut.FindAll("#fav-vid-right ul.contextmenu-ul").Where(u => u.Id.StartsWith("favvideohashtagsmenu-")).ElementAt(1);
             Act(cut, () => cut.FindAll("ul.contextmenu-ul").First(u => u.Id == hashtagMenu.Id).QuerySelectorAll(".contextmenu-ul-sub li").Single(li => li.TextContent.Trim() == hashtagGroup).Click());
             int hashtagGroupId = Db.GroupHashTagMgr.GetList().Single(g => g.GroupName == hashtagGroup).ID;
-            Assert.Equal(hashtagMenu.Id["favvideohashtagsmenu-".Length..], Db.FavHashTagMgr.GetList(hashtagGroupId).Single().HashTag);
+            Assert.Equal("#italianfood", Db.FavHashTagMgr.GetList(hashtagGroupId).Single().HashTag);
 
             // AI on the title, as on Discover.
             AllowAI();

@@ -172,7 +172,7 @@ namespace ElvaLix.Views.Pages
                         this._video = yt.GetVidInfoFromJson(result);
                         List<string> listtags = await yt.GetVideoKeywords(this._video.VideoID);
                         // Tags are joined as "tag, " pairs, so a saved string always ends with ",
-                        // " unless it is empty. BtnViewKeyword relies on splitting on commas.
+                        // " unless it is empty. BtnViewKeyword splits on ", ".
                         if (listtags.Count >= 1)
                         {
                             foreach (string tag in listtags)
@@ -386,10 +386,10 @@ namespace ElvaLix.Views.Pages
             }
 
             ShowLoading = true;
-            // Splitting on commas is what turns the stored "a, b, " form back into separate
-            // entries. See RenderKeywordsPanel for how empty values are handled.
-            Keywords = keywords.Split(',').ToList();
-            Hashtags = hashtags.Split(',').ToList();
+            // Splitting on the ", " separator is what turns the stored "a, b, " form back into
+            // separate entries. See RenderKeywordsPanel for how empty values are handled.
+            Keywords = keywords.Split(", ").ToList();
+            Hashtags = hashtags.Split(", ").ToList();
             ShowLoading = false;
             // The panel is revealed by script before ShowKeywords is set, and the new state takes
             // effect in the StateHasChanged render that follows.
@@ -1815,10 +1815,9 @@ namespace ElvaLix.Views.Pages
             builder.CloseElement();
             builder.OpenElement(3, "div");
             builder.AddAttribute(4, "class", "ms-2 my-3 d-flex align-items-center gap-2 flex-wrap");
-            // The stored strings end with ", ", so "a, b, " splits into ["a", " b", " "], which
+            // The stored strings end with ", ", so "a, b, " splits into ["a", "b", ""], which
             // has three entries. An empty string splits into [""], which has one entry, so a count
-            // above one means at least one value was saved. Entries after the first keep their
-            // leading space.
+            // above one means at least one value was saved.
             if (Keywords.Count > 1)
             {
                 foreach (string keyword in Keywords)

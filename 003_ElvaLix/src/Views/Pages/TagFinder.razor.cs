@@ -466,7 +466,7 @@ public partial class TagFinder
             favTag.GroupID = groupId;
             Db.FavTagMgr.Add(favTag);
             StateHasChanged();
-            await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.tagSuccessfullyAdded"), tag + Globals.Langu.Term("alert.addedToSelectedGroup"), "success");
+            await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.tagSuccessfullyAdded"), tag + " " + Globals.Langu.Term("alert.addedToSelectedGroup"), "success");
             await JS.InvokeVoidAsync("closeThisContextMenu", contextMenuId);
         }
         else
