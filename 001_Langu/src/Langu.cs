@@ -32,14 +32,15 @@ namespace Langu
             try
             {
                 // The key is treated as a JSON path, so a dotted key reaches nested objects. A
-                // malformed path throws and is caught below.
+                // malformed path throws and is caught below, which gives the key back.
                 var t = Terms?.SelectToken(term);
                 if (t != null) return t.ToString();
                 return EngTerm(term);
             }
             catch
             {
-                return EngTerm(term);
+                // The same path would fail on the English terms too, so the key is returned.
+                return term;
             }
         }
 

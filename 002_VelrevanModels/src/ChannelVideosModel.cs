@@ -68,10 +68,10 @@ namespace VelrevanModels
             return DbConn.Insert(c);
         }
 
-        public List<ChannelVideo> GetListOfUnfetched(int channelid)
+        public List<ChannelVideo> GetListOfUnfetched(string channelid)
         {
-            string Query = $"SELECT * FROM ChannelVideo WHERE channelid='{channelid}' AND datafetched=False";
-            return DbConn.Query<ChannelVideo>(Query).ToList();
+            string Query = "SELECT * FROM ChannelVideo WHERE channelid=? AND datafetched=False";
+            return DbConn.Query<ChannelVideo>(Query, channelid).ToList();
         }
 
         public List<ChannelVideo> GetList(string channelid)

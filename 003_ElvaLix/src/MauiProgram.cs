@@ -30,10 +30,6 @@ public static class MauiProgram {
 
 		builder.Services.AddSingleton<InternetConnectivityService>();
 
-        // BuildServiceProvider() and call Globals.Initialize(serviceProvider) to resolve services outside the app pipeline using a service provider
-        var serviceProvider = builder.Services.BuildServiceProvider();
-        Globals.Initialize(serviceProvider);
-
 		// To use IHttpClientFactory()
 		builder.Services.AddHttpClient();
 
@@ -49,7 +45,11 @@ public static class MauiProgram {
         builder.Configuration.AddConfiguration(config);
 
 
-		return builder.Build();
+		// Globals.Initialize gets the app's own container, so services resolved outside the app
+		// pipeline are the same singletons the pages use.
+		var mauiApp = builder.Build();
+		Globals.Initialize(mauiApp.Services);
+		return mauiApp;
     }
 
     public class WindowSize

@@ -65,8 +65,20 @@ namespace ElvaLix
          .Split('&')[0]
          .ToString();
 
-                dynamic tokenResponse = await vimeoService.GetAccessTokenAsync(_code);
-                if (tokenResponse.user.uri != null)
+                // Cancelling stops the web view loading the redirect URL itself, since the page is
+                // only needed for its query string. It is set before the first await, while the
+                // web view still reads it.
+                e.Cancel = true;
+                dynamic tokenResponse = null;
+                try
+                {
+                    tokenResponse = await vimeoService.GetAccessTokenAsync(_code);
+                }
+                catch (Exception)
+                {
+                    // A refused code leaves the window open, as a reply without a user does.
+                }
+                if (tokenResponse?.user?.uri != null)
                 {
                     string userUrl = tokenResponse.user.uri;
                     // Element 2 of the user URI split on '/'; for "/users/123" the parts are "",
@@ -97,9 +109,6 @@ namespace ElvaLix
                         int result = ChannelPageModel.SaveChannelsOrPage(accounts);
                   
                     }
-                    // Cancelling stops the web view loading the redirect URL itself, since the
-                    // page is only needed for its query string.
-                    e.Cancel = true;
                     IsVisible = false;
                     Content = null;
                     var thisApp = Application.Current;

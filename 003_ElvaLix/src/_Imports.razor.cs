@@ -12,17 +12,17 @@ namespace ElvaLix
     /// </summary>
     public partial class _Imports
     {
-        [Inject] OptimizeDataBindService OptimizeDataBindService { get; set; }
+        [Inject] protected OptimizeDataBindService OptimizeDataBindService { get; set; }
 
-        [Inject] AppStateService AppStateService { get; set; }
+        [Inject] protected AppStateService AppStateService { get; set; }
 
-        [Inject] DBManager Db { get; set; }
+        [Inject] protected DBManager Db { get; set; }
 
-        [Inject] IJSRuntime JS { get; set; }
+        [Inject] protected IJSRuntime JS { get; set; }
 
-        [Inject] HttpClient _httpClient { get; set; }
+        [Inject] protected HttpClient _httpClient { get; set; }
 
-        [Inject] NavigationManager Navigation { get; set; }
+        [Inject] protected NavigationManager Navigation { get; set; }
 
     }
 }

@@ -20,4 +20,14 @@ public class ModelsTests
         words.ForEach(w => db.LastKeywordsMgr.Add(new LastKeywordsModel.LastKeyword { Keyword = w }));
         Assert.Equal(words.AsEnumerable().Reverse().Take(5), db.LastKeywordsMgr.GetLastFiveKeywords().Select(k => k.Keyword));
     }
+
+    [Fact]
+    public void ChannelVideosNotYetFetchedAreFoundByTheTextChannelId()
+    {
+        var db = new DBManager();
+        string channel = "UC" + Guid.NewGuid().ToString("N");
+        db.ChannelVideosMgr.Add(new ChannelVideosModel.ChannelVideo { ChannelID = channel, VideoId = channel + "-a", DataFetched = false });
+        db.ChannelVideosMgr.Add(new ChannelVideosModel.ChannelVideo { ChannelID = channel, VideoId = channel + "-b", DataFetched = true });
+        Assert.Equal(channel + "-a", Assert.Single(db.ChannelVideosMgr.GetListOfUnfetched(channel)).VideoId);
+    }
 }

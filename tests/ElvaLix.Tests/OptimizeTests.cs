@@ -212,6 +212,7 @@ public class OptimizeTests
         var stub = JsonDocument.Parse(File.ReadAllText(Path.Combine(state, "state.json"))).RootElement;
         Assert.Equal("unlisted", stub.GetProperty("videos").EnumerateArray().Single(v => v.GetProperty("id").GetString() == done.YTVideoId).GetProperty("privacy").GetString());
         Assert.Equal(title, stub.GetProperty("vimeo").GetProperty(done.VMVideoId).GetProperty("name").GetString());
+        Assert.Equal(new[] { "clip", "short", "a longer tag" }, stub.GetProperty("vimeo").GetProperty(done.VMVideoId).GetProperty("tags").EnumerateArray().Select(t => t.GetString()));
         var dmVideo = stub.GetProperty("dmVideos").GetProperty(done.DMVideoId);
         Assert.Equal(title, dmVideo.GetProperty("title").GetString());
         Assert.Equal("Clip & more #one", dmVideo.GetProperty("description").GetString());
@@ -225,10 +226,11 @@ public class OptimizeTests
 
         var vimeo = VimeoAccount();
         string file = VideoFile();
-        int Queue(string title)
+        int Queue(string title, TaskModel.TaskType type = TaskModel.TaskType.Vimeo)
         {
-            int id = Db.UploadVideoMgr.SaveUploadVideo(new UploadVideoModel.UploadedVideo { Title = title, Description = "d", Tags = "t", FilePath = file, VimeoId = vimeo.ChannelId, VimeoAccessToken = vimeo.SuccessCode });
-            Db.TaskMgr.CreateTask(new TaskModel.Task { UploadVideoId = id, TaskType = TaskModel.TaskType.Vimeo, Status = TaskModel.Status.Pending, AddedOn = "2025-01-01" });
+            // A DailyMotion task names an account that was deleted meanwhile.
+            int id = Db.UploadVideoMgr.SaveUploadVideo(new UploadVideoModel.UploadedVideo { Title = title, Description = "d", Tags = "t", FilePath = file, VimeoId = vimeo.ChannelId, VimeoAccessToken = vimeo.SuccessCode, DailyMotionId = "deleted-" + title });
+            Db.TaskMgr.CreateTask(new TaskModel.Task { UploadVideoId = id, TaskType = type, Status = TaskModel.Status.Pending, AddedOn = "2025-01-01" });
             return id;
         }
 
@@ -250,6 +252,17 @@ public class OptimizeTests
             layout.WaitForAssertion(() => Assert.Contains(Globals.Langu.Term("main.thereAreSomePendingVideosForUploading"), layout.Markup), Wait);
             layout.InvokeAsync(() => layout.FindAll(".modal-footer button").First(b => b.TextContent == Globals.Langu.Term("main.yes")).Click()).Wait();
             layout.WaitForAssertion(() => Assert.Matches(@"^\d+$", Db.UploadVideoMgr.GetUploadVideos(yes)!.VMVideoId ?? ""), UploadWait);
+            Assert.Equal(0, Db.TaskMgr.GetTaskCount(TaskModel.Status.Pending));
+        }
+
+        // An upload that cannot run is closed as failed, not retried.
+        int orphan = Queue("pending-orphan-" + Guid.NewGuid().ToString("N"), TaskModel.TaskType.Dailymotion);
+        using (var ctx = NewContext(out _))
+        {
+            var layout = ctx.Render<MainLayout>();
+            layout.WaitForAssertion(() => Assert.Contains(Globals.Langu.Term("main.thereAreSomePendingVideosForUploading"), layout.Markup), Wait);
+            layout.InvokeAsync(() => layout.FindAll(".modal-footer button").First(b => b.TextContent == Globals.Langu.Term("main.yes")).Click()).Wait();
+            layout.WaitForAssertion(() => Assert.Equal("Failed", Db.UploadVideoMgr.GetUploadVideos(orphan)!.DMVideoId), UploadWait);
             Assert.Equal(0, Db.TaskMgr.GetTaskCount(TaskModel.Status.Pending));
         }
     }

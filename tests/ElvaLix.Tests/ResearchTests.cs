@@ -37,6 +37,16 @@ public class ResearchTests
 
     static readonly MouseEventArgs Mouse = new();
 
+    // The AI service out of reach: its requests fail to connect.
+    static async Task WithAiUnreachable(Func<Task> act)
+    {
+        var brain = Globals.aiBrain;
+        Globals.aiBrain = new AIBrain();
+        typeof(AIBrain).GetField("_client", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!
+            .SetValue(Globals.aiBrain, new HttpClient(new HttpClientHandler { Proxy = new System.Net.WebProxy("http://127.0.0.1:9") }));
+        try { await WithEmail(act); } finally { Globals.aiBrain = brain; }
+    }
+
     [Fact]
     public async Task HomeListsRecentKeywordsChartsHistoryAndGoesToDiscover()
     {
@@ -81,6 +91,11 @@ public class ResearchTests
         optimize.Tags += added.AddRange;
         var cut = ctx.Render<Home>();
         await cut.Find("#type-keyword").ChangeAsync(new ChangeEventArgs { Value = "pasta" });
+        // A failed AI request clears the overlay and says so.
+        await WithAiUnreachable(() => cut.Find($"button[title='{Globals.Langu.Term("btn.getKeywordsAI")}']").ClickAsync(Mouse));
+        Assert.Equal(1, Toasts(ctx, "alert.failed"));
+        Assert.Empty(cut.FindAll("#customModal"));
+        Assert.DoesNotContain("spinner", cut.Markup);
         await WithEmail(() => cut.Find($"button[title='{Globals.Langu.Term("btn.getKeywordsAI")}']").ClickAsync(Mouse));
         cut.WaitForAssertion(() => Assert.NotEmpty(cut.FindAll("#customModal .keyword-serach-item")), Wait);
         var ideas = cut.FindAll("#customModal .keyword-serach-item").Select(e => e.TextContent).ToList();
@@ -206,6 +221,8 @@ public class ResearchTests
         var page = ctx.Render<TagFinder>(p => p.Add(t => t.Tag, "pasta"));
         page.WaitForAssertion(() => Assert.Contains("pasta dough", Section(page, "tag.suggestedTag")), Wait);
         Assert.Contains("homemade pasta", Section(page, "tag.tagsUsedinVideos"));
+        // Google's suggestions keep their digits.
+        Assert.Contains("couch to 5k", await new YouTuber().GetSuggestedGoogle("couch to"));
 
         await page.Find("#type-keyword").ChangeAsync(new ChangeEventArgs { Value = "japan travel" });
         await page.Find("button.btn-custom").ClickAsync(Mouse);
@@ -222,6 +239,9 @@ public class ResearchTests
         Assert.DoesNotContain("jr pass", Section(again, "tag.tagsUsedinVideos"));
         Assert.Single(again.FindAll("[id='vdotagsmenu-world record']"));
 
+        await WithAiUnreachable(() => again.Find("img.curser-pointer").ClickAsync(Mouse));
+        Assert.Equal(1, Toasts(ctx, "alert.failed"));
+        Assert.DoesNotContain("spinner", again.Markup);
         await WithEmail(() => again.Find("img.curser-pointer").ClickAsync(Mouse));
         again.WaitForAssertion(() => Assert.Contains("speedrun", Section(again, "tag.aiTags")), Wait);
         await again.Find("button.btn-custom-clear").ClickAsync(Mouse);
@@ -319,6 +339,12 @@ public class ResearchTests
     public async Task FreeEditionCountPickedInDiscoverAndTheFindersSnapsBackToFive()
     {
         Globals.ProdCode = Globals.SOFTWARE_VARIANT.TRJFREE.ToString().ToLower();
+        // No earlier results to restore, so each page shows its search form.
+        YouTuber.CurrentSearchedList = new List<YouTuber.VideoInfo>();
+        YouTuber.FoundTags = new List<string>();
+        YouTuber.FoundVdoTags = new List<string>();
+        YouTuber.FoundHashtag = new List<string>();
+        YouTuber.FoundVdoHashtag = new List<string>();
         try
         {
             using var ctx = TestApp.NewContext();

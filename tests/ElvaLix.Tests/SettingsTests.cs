@@ -61,7 +61,8 @@ public class SettingsTests : IDisposable
     {
         public IEnumerable<ConnectionProfile> ConnectionProfiles => Array.Empty<ConnectionProfile>();
         public NetworkAccess NetworkAccess => NetworkAccess.None;
-        public event EventHandler<ConnectivityChangedEventArgs> ConnectivityChanged { add { } remove { } }
+        public event EventHandler<ConnectivityChangedEventArgs> ConnectivityChanged;
+        public void Change() => ConnectivityChanged?.Invoke(this, new ConnectivityChangedEventArgs(NetworkAccess, ConnectionProfiles));
     }
 
     class RecordingHandler : IElementHandler
@@ -187,6 +188,14 @@ public class SettingsTests : IDisposable
         Assert.False(string.IsNullOrEmpty(account.SuccessCode));
         page.WaitForAssertion(() => Assert.Contains(account.ChannelId, page.Find("#settings-accounts table").TextContent));
         Assert.DoesNotContain(app.Windows, w => w.Page is OAuthWindow);
+
+        // A code the token endpoint refuses: the redirect is not loaded and no account is added.
+        var refused = new OAuthWindow(appId, "secret", "https://localhost/vimeo-callback", db.ChannelPageMgr, state, new OptimizeDataBindService());
+        var redirect = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, null, "https://localhost/vimeo-callback?code=refused&state=x");
+        ((IWebViewController)refused.FindByName<WebView>("oauthWindow")).SendNavigating(redirect);
+        Assert.True(redirect.Cancel);
+        Thread.Sleep(2000);
+        Assert.Single(db.ChannelPageMgr.GetChannel(), a => a.AppId == appId);
     }
 
     [Fact]
@@ -324,9 +333,17 @@ public class SettingsTests : IDisposable
         var layout = ctx.Render<MainLayout>();
         string lost = Globals.Langu.Term("main.connectionErrorMsg");
         Assert.DoesNotContain(lost, layout.Markup);
-        SetPlatform(typeof(Connectivity), "SetCurrent", new Offline());
+        // Globals and the pages share one service, and it passes on the platform's changes.
+        Assert.Same(TestApp.Services.GetRequiredService<InternetConnectivityService>(), Globals._internetConnectivityService);
+        var offline = new Offline();
+        SetPlatform(typeof(Connectivity), "SetCurrent", offline);
         try
         {
+            var watcher = new InternetConnectivityService();
+            ConnectivityChangedEventArgs heard = null;
+            watcher.ConnectivityChanged += (_, e) => heard = e;
+            offline.Change();
+            Assert.Equal(NetworkAccess.None, heard?.NetworkAccess);
             var settings = ctx.Render<Settings>();
             settings.Find("#youtube-signin").Click();
             layout.WaitForAssertion(() => Assert.Contains(lost, layout.Markup));

@@ -21,6 +21,14 @@ public class StartTests
         main.WaitForAssertion(() => Assert.Contains("Menu options", main.Markup));
         Assert.Contains("sidebar", main.Markup);
         Assert.Contains("optimize-area", main.Markup);
+
+        // A page reached without the sidebar (the browser's back) stays on screen when the shared
+        // state changes.
+        Globals.ACTIVE_SIDEBAR_SECTION = "/home";
+        var navigation = ctx.Services.GetRequiredService<Microsoft.AspNetCore.Components.NavigationManager>();
+        navigation.NavigateTo("/help");
+        main.InvokeAsync(ctx.Services.GetRequiredService<AppStateService>().NotifyStateChanged).Wait();
+        Assert.EndsWith("/help", navigation.Uri);
     }
 
     [Fact]
@@ -44,5 +52,6 @@ public class StartTests
         french.Terms.Remove("btn");
         Assert.Equal(french.EngTerm("btn.add"), french.Term("btn.add"));
         Assert.Equal("no.such.key", french.Term("no.such.key"));
+        Assert.Equal("btn.[", french.Term("btn.["));
     }
 }

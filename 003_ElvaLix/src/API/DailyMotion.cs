@@ -177,6 +177,9 @@ namespace ElvaLix.API
 
             {
                 var upload_Url = await GetFileUploadUrl(RefreshedToken);
+                // A refused upload-address request gives no address, so nothing can be sent.
+                if (upload_Url == null)
+                    return string.Empty;
                 {
                     // The shared HttpClient carries this header for every later request made
                     // through Globals.Client, so whichever token was set last wins for all
@@ -237,8 +240,9 @@ namespace ElvaLix.API
                             string v_id = await CreateVideoObjectAsync(_uploadvideo.DailyMotionId, d.url.ToString());
 
                             // Publishing depends on the id returned by CreateVideoObjectAsync. If
-                            // creation failed, that id is an empty string and the publish request
-                            // goes to the bare /video/ path.
+                            // creation failed, that id is an empty string and nothing is published.
+                            if (string.IsNullOrEmpty(v_id))
+                                return string.Empty;
                             var v = await PublishVideoAsync(v_id);
                             return v;
                         }
@@ -264,7 +268,7 @@ namespace ElvaLix.API
             var apiUrl = "https://api.dailymotion.com/user/" + channelId + "/videos";
 
             // Create the request body with the video URL
-            var requestBody = new StringContent("url=" + videoUrl, Encoding.UTF8, "application/x-www-form-urlencoded");
+            var requestBody = new StringContent("url=" + Uri.EscapeDataString(videoUrl), Encoding.UTF8, "application/x-www-form-urlencoded");
 
             try
             {
@@ -361,7 +365,7 @@ namespace ElvaLix.API
                     var response = await _client.GetAsync("https://api.dailymotion.com/file/upload");
                     
                     // A non-success status falls through to return null, and GetFileUploadResponse
-                    // then posts to that null address.
+                    // then stops with an empty id.
                     if (response.IsSuccessStatusCode==true)
                     {
                         var content = await response.Content.ReadAsStringAsync();

@@ -451,11 +451,12 @@ namespace ElvaLix.API
             var isTagChanged = false;
             string tagstr = "";
             // Duplicates are removed before trimming and only the first 8 distinct entries are
-            // considered, so the length filter can leave fewer than 8.
+            // considered, so dropping blank entries can leave fewer than 8. Each tag is escaped,
+            // since it becomes part of the URL path.
             foreach (string tag in tags.Distinct().Take(8))
             {
-                if (tag.Length <= 5)
-                    tagstr += tag.Trim() + ",";
+                if (tag.Trim().Length > 0)
+                    tagstr += Uri.EscapeDataString(tag.Trim()) + ",";
             }
 
             // If no tag passes the filter, no request is sent and false is returned.

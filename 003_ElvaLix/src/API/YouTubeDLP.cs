@@ -44,16 +44,16 @@ namespace ElvaLix.API
             // null keyword gives ytsearch10:"".
             String searchString = "ytsearch" + maxResults + ":\"" + keyword?.Replace("\"", "") + "\"";
 			RunResult<VideoData> result = await _ytDl.RunVideoDataFetch(searchString);
-			// A search with no entries returns an empty list, not null.
-			if (result.Data.Entries != null)
+			// A search with no entries, or a fetch that brought no data, returns an empty list, not null.
+			if (result.Data?.Entries != null)
             {
                 foreach (VideoData videoData in result.Data.Entries)
                 {
                     VideoInfo info = new VideoInfo();
                     info.URL = videoData.Url;
                     info.Title = System.Web.HttpUtility.HtmlDecode(videoData.Title);
-                    // The cast requires ViewCount to have a value for every entry.
-                    info.ViewCount = (long)videoData.ViewCount;
+                    // An entry without a view count, such as a live stream, counts 0 views.
+                    info.ViewCount = videoData.ViewCount ?? 0;
                     info.ChannelID = videoData.ChannelID;
                     info.ChannelTitle = videoData.Uploader;
                     // Takes the last entry of the thumbnail list, so the order of that list

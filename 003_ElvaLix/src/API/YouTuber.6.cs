@@ -99,11 +99,10 @@ namespace ElvaLix.API
             {
                 if (video.Description.ToLower().Contains(keyword.ToLower()))
                 {
-                    // The integer division runs before the multiply, so any part under 100 gets no
-                    // 20% bonus. A part of 150 becomes 170, not 180.
-                    score = score + ((score / 100) * 20);
-                    score2 = score2 + ((score2 / 100) * 20);
-                    score3 = score3 + ((score3 / 100) * 20);
+                    // Each part gets a 20% bonus, so a part of 150 becomes 180.
+                    score = score + ((score * 20) / 100);
+                    score2 = score2 + ((score2 * 20) / 100);
+                    score3 = score3 + ((score3 * 20) / 100);
                 }
             }
 
@@ -252,12 +251,11 @@ namespace ElvaLix.API
 
             var keywords = new List<string>();
 
-            // Tags are split on commas, and any entry longer than 25 characters is dropped. The
-            // length check happens before trimming, so surrounding spaces count toward the 25. An
-            // entry that is only whitespace still gets through and is stored as an empty string.
+            // Tags are split on commas and trimmed; an entry longer than 25 characters, or one that
+            // is only whitespace, is dropped.
             foreach (var hash in _upload.Tags.Split(',').ToList())
             {
-                if (hash.Length <= 25 && !string.IsNullOrEmpty(hash))
+                if (hash.Trim().Length <= 25 && !string.IsNullOrWhiteSpace(hash))
                 {
                     keywords.Add(hash.Trim());
                 }
@@ -336,7 +334,7 @@ namespace ElvaLix.API
 
                             // The chunk's file bytes go in the body, and Content-Range describes
                             // their place in the file.
-                            var chunkRequest = new HttpRequestMessage(HttpMethod.Put, locationHeader.AbsoluteUri);
+                            using var chunkRequest = new HttpRequestMessage(HttpMethod.Put, locationHeader.AbsoluteUri);
                             chunkRequest.Headers.Authorization = new AuthenticationHeaderValue("Bearer", RefresToken);
 
                             byte[] chunk = new byte[length];
@@ -346,7 +344,7 @@ namespace ElvaLix.API
                             chunkRequest.Content.Headers.ContentRange = new ContentRangeHeaderValue(firstByte, cnl - 1, totalContentLength);
 
 
-                            var chunkResponse = await _client.SendAsync(chunkRequest);
+                            using var chunkResponse = await _client.SendAsync(chunkRequest);
 
                             firstByte += length;
 
@@ -493,7 +491,7 @@ namespace ElvaLix.API
                 {
                     { "part", "snippet, statistics" },
                     { "id", videoid },
-                    { "key", APIKEY_YOUTUBE }
+                    { "key", Globals.IsDefaultSettings ? APIKEY_YOUTUBE : Globals.UserApiKey }
             };
 
             var response = await GetYTApiResult("videos", parameters);

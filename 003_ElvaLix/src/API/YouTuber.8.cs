@@ -236,10 +236,11 @@ namespace ElvaLix.API
             try
             {
                 // The mobile browser user agent is sent with the form post to the hashtag
-                // generator.
-                _client.DefaultRequestHeaders.Add("User-Agent",  userAgent);
+                // generator, on this request only.
+                using var request = new HttpRequestMessage(HttpMethod.Post, URL) { Content = formContent };
+                request.Headers.Add("User-Agent",  userAgent);
                 using var proxyClient = new HttpClient(handler, false);
-                var res = await (proxy != null ? proxyClient : _client).PostAsync(URL, formContent);
+                var res = await (proxy != null ? proxyClient : _client).SendAsync(request);
                 // A non-success status is reported as null, the same as an exception, so callers
                 // cannot tell the two apart.
                 if (!res.IsSuccessStatusCode)
@@ -271,16 +272,12 @@ namespace ElvaLix.API
             }
             
             string ss = System.Text.RegularExpressions.Regex.Unescape(DataPage);
-            // Keep only what follows the first ",[", where the suggestion array begins, then drop
-            // the last two closing characters.
+            // Keep only the suggestion array: what follows the first ",[" up to its closing "]".
+            // The subtype numbers after it are left out, so digits in a suggestion stay.
             ss = ss.Substring(ss.IndexOf(",[") + 2);
-            ss = ss.Substring(0, ss.Length - 2);
-            ss = ss.Replace("\"", "").Replace("{google:suggestsubtypes:[", "").Replace("]", "").Replace("512,", "").
-                Replace("[", "").Replace(",512", "").Replace("5", "").Replace(",12", "").Replace("433,", "").Replace(",4", "").Replace("33", "").Replace(",131", "").
-                Replace(",7", "").Replace(",107", "").Replace(",1002", "").Replace(",10", "").Replace("\\u043", "").Replace("48", "").Replace("22", "").
-                Replace("30", "").Replace("2230]", "").Replace("28", "").Replace("19", "").Replace(",19]", "");
-            // The removals above can leave adjacent commas, and RemoveEmptyEntries keeps those
-            // blanks out of the result.
+            ss = ss.Substring(0, ss.IndexOf("]"));
+            ss = ss.Replace("\"", "").Replace("\\u043", "");
+            // RemoveEmptyEntries keeps blanks, such as an empty array, out of the result.
             return ss.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries).ToList();
         }
         public async Task<List<string>> GetSuggestedYoutube(string keyword)

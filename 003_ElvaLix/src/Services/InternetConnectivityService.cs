@@ -6,6 +6,11 @@ namespace ElvaLix.Services
     {
         public event EventHandler<ConnectivityChangedEventArgs> ConnectivityChanged;
 
+        public InternetConnectivityService()
+        {
+            Connectivity.Current.ConnectivityChanged += OnConnectivityChanged;
+        }
+
         // Private method to handle the ConnectivityChanged event
         private void OnConnectivityChanged(object sender, ConnectivityChangedEventArgs e)
         {

@@ -163,17 +163,17 @@ namespace ElvaLix.Views.Components
         }
 
         /// <summary>
-        /// Joins the keywords with commas, replacing the current tags. The comparison with Last()
-        /// is by value, so a keyword equal to the last one gets no trailing comma wherever it
-        /// appears. For example, ["a", "b", "a"] becomes "a,ba".
+        /// Joins the keywords with commas, replacing the current tags. Only the keyword in the last
+        /// position gets no trailing comma, so ["a", "b", "a"] becomes "a,b,a".
         /// </summary>
         private void OptimizeDataBindService_Tags(List<string> keywords)
         {
             string Keywords = string.Empty;
 
-            foreach (string key in keywords)
+            for (int i = 0; i < keywords.Count; i++)
             {
-                if (keywords.Last() != key)
+                string key = keywords[i];
+                if (i != keywords.Count - 1)
                 {
                     Keywords += key + ",";
                 }
@@ -244,7 +244,7 @@ namespace ElvaLix.Views.Components
 
             if (!string.IsNullOrEmpty(URL))
             {
-                if (!URL.Contains("http") || !URL.Contains("https"))
+                if (!URL.Contains("http"))
                 {
                     await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.invalidURL"), Globals.Langu.Term("alert.pleaseEnterValidURL"), "warning");
                     return;
@@ -438,7 +438,7 @@ namespace ElvaLix.Views.Components
 
             if (string.IsNullOrEmpty(Globals.UserEmail) && string.IsNullOrWhiteSpace(Globals.UserEmail))
             {
-                await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.failed"), Globals.Langu.Term("alert.failed-msg"), "success");
+                await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.failed"), Globals.Langu.Term("alert.failed-msg"), "danger");
                 return;
             }
 
@@ -473,7 +473,7 @@ namespace ElvaLix.Views.Components
 
             if (string.IsNullOrEmpty(Globals.UserEmail) && string.IsNullOrWhiteSpace(Globals.UserEmail))
             {
-                await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.failed"), Globals.Langu.Term("alert.failed-msg"), "success");
+                await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.failed"), Globals.Langu.Term("alert.failed-msg"), "danger");
                 return;
             }
 
@@ -507,7 +507,7 @@ namespace ElvaLix.Views.Components
 
             if (string.IsNullOrEmpty(Globals.UserEmail) && string.IsNullOrWhiteSpace(Globals.UserEmail))
             {
-                await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.failed"), Globals.Langu.Term("alert.failed-msg"), "success");
+                await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.failed"), Globals.Langu.Term("alert.failed-msg"), "danger");
                 return;
             }
 
@@ -535,7 +535,7 @@ namespace ElvaLix.Views.Components
 
             if (string.IsNullOrEmpty(Globals.UserEmail) && string.IsNullOrWhiteSpace(Globals.UserEmail))
             {
-                await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.failed"), Globals.Langu.Term("alert.failed-msg"), "success");
+                await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.failed"), Globals.Langu.Term("alert.failed-msg"), "danger");
                 return;
             }
 
@@ -780,12 +780,14 @@ namespace ElvaLix.Views.Components
         }
 
         /// <summary>
-        /// Each call creates a new timer that fires at once and then every 20000 ms. The
+        /// Each call replaces the earlier timer with a new one that fires at once and then every
+        /// 20000 ms. The
         /// _isTaskRunning flag keeps a tick from starting a second pass while an earlier one is
         /// still awaiting, so at most one pending task is processed at a time from this component.
         /// </summary>
         public void StartUploading()
         {
+            TaskTimer?.Dispose();
             TaskTimer = new System.Threading.Timer(async (state) =>
             {
                 if (!_isTaskRunning)
@@ -840,17 +842,17 @@ namespace ElvaLix.Views.Components
                                 // upload, not taken from the form fields, because the form is
                                 // cleared as soon as the tasks are queued.
                                 VelrevanModels.ChannelPageModel.Accounts Channel = Db.ChannelPageMgr.GetChannel(uploadvideo.DailyMotionId);
-                                await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.uploadingVideo"), $"{Globals.Langu.Term("alert.uploading")} \"{uploadvideo.Title}\" {Globals.Langu.Term("alert.to")} \"{Channel.Title}\".", "success");
+                                await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.uploadingVideo"), $"{Globals.Langu.Term("alert.uploading")} \"{uploadvideo.Title}\" {Globals.Langu.Term("alert.to")} \"{Channel?.Title}\".", "success");
                                 await DailyMotionUploading(Channel, uploadvideo);
                                 break;
                             case TaskModel.TaskType.YouTube:
                                 Channel = Db.ChannelPageMgr.GetChannel(uploadvideo.YouTubeId);
-                                await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.uploadingVideo"), $"{Globals.Langu.Term("alert.uploading")} \"{uploadvideo.Title}\" {Globals.Langu.Term("alert.to")} \"{Channel.Title}\".", "success");
+                                await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.uploadingVideo"), $"{Globals.Langu.Term("alert.uploading")} \"{uploadvideo.Title}\" {Globals.Langu.Term("alert.to")} \"{Channel?.Title}\".", "success");
                                 await YouTubeUploading(Channel, uploadvideo);
                                 break;
                             case TaskModel.TaskType.Vimeo:
                                 Channel = Db.ChannelPageMgr.GetChannel(uploadvideo.VimeoId);
-                                await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.uploadingVideo"), $"{Globals.Langu.Term("alert.uploading")} \"{uploadvideo.Title}\" {Globals.Langu.Term("alert.to")} \"{Channel.Title}\".", "success");
+                                await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.uploadingVideo"), $"{Globals.Langu.Term("alert.uploading")} \"{uploadvideo.Title}\" {Globals.Langu.Term("alert.to")} \"{Channel?.Title}\".", "success");
                                 await VimeoUploading(Channel, uploadvideo);
                                 break;
                         }
@@ -915,6 +917,11 @@ namespace ElvaLix.Views.Components
             }
             catch (Exception exp)
             {
+                // The task is closed as failed, so the queue does not retry it every 20 seconds.
+                uploadinfo.YTVideoId = "Failed";
+                Globals.IsError = true;
+                Globals.ErrorName = exp.Message;
+                this.UpdateTask(uploadinfo);
                 await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.error"), Globals.Langu.Term("alert.anErrorOccurred") + exp.Message, "warning");
             }
             finally
@@ -943,6 +950,11 @@ namespace ElvaLix.Views.Components
             }
             catch (Exception exp)
             {
+                // The task is closed as failed, so the queue does not retry it every 20 seconds.
+                uploadinfo.DMVideoId = "Failed";
+                Globals.IsError = true;
+                Globals.ErrorName = exp.Message;
+                this.UpdateTask(uploadinfo);
                 await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.uploadingFailed"), Globals.Langu.Term("alert.uploadingFailedDueTo") + " " + exp.Message, "warning");
             }
             finally
@@ -967,7 +979,7 @@ namespace ElvaLix.Views.Components
                     Globals.ShowVimeoUploadProgress = true;
                     uploadinfo.VMVideoId = await vm.UploadVideoAsync(uploadinfo);
                     bool completed = UpdateTask(uploadinfo);
-                    await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.videoUploaded"), $"{Globals.Langu.Term("alert.videoUploadedSuccessfullyTo")} {channel.Title} . {Globals.Langu.Term("alert.itWillTakeSometimeToShowUp")}", "success");
+                    await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.videoUploaded"), $"{Globals.Langu.Term("alert.videoUploadedSuccessfullyTo")} {channel?.Title} . {Globals.Langu.Term("alert.itWillTakeSometimeToShowUp")}", "success");
                 }
                 else
                 {
@@ -982,6 +994,11 @@ namespace ElvaLix.Views.Components
             }
             catch (Exception exp)
             {
+                // The task is closed as failed, so the queue does not retry it every 20 seconds.
+                uploadinfo.VMVideoId = "Failed";
+                Globals.IsError = true;
+                Globals.ErrorName = exp.Message;
+                this.UpdateTask(uploadinfo);
                 await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.error"), Globals.Langu.Term("alert.anErrorOccurred") + exp.Message, "warning");
             }
             finally
@@ -1034,11 +1051,12 @@ namespace ElvaLix.Views.Components
 
                 bool isUpdated = Db.TaskMgr.UpdateTask(task);
 
-                // Globals.IsError is shared across all uploads and is also copied onto new tasks.
-                // It is reset here, right after it is stored, so the next task does not inherit
-                // this failure. On this path the upload row is updated even if the task update
+                // Globals.IsError and ErrorName are shared across all uploads and are also copied
+                // onto new tasks. They are reset here, right after they are stored, so the next
+                // task does not inherit this failure. On this path the upload row is updated even if the task update
                 // fails.
                 Globals.IsError = false;
+                Globals.ErrorName = string.Empty;
 
                 bool isUploaded = Db.UploadVideoMgr.UpdateUploadedVideo(getPendingTask.UploadVideoId, VideoId, task.TaskType.ToString(), task.ErrorName, task.Error);
 

@@ -45,9 +45,19 @@ namespace ElvaLix.Views.Components
         public bool IsActiveExit { get; set; }
         protected override void OnInitialized()
         {
-            // Subscribing here makes shared-state changes re-run SetActive. The handler is removed
-            // in Dispose.
+            // Subscribing here makes shared-state changes re-run SetActive. The handlers are
+            // removed in Dispose.
             AppStateService.OnChange += RefreshComponent;
+            Navigation.LocationChanged += LocationChanged;
+        }
+
+        /// <summary>
+        /// A page reached some other way, such as the browser's back, becomes the stored section,
+        /// so a later shared-state change keeps the user on it.
+        /// </summary>
+        void LocationChanged(object sender, Microsoft.AspNetCore.Components.Routing.LocationChangedEventArgs e)
+        {
+            Globals.ACTIVE_SIDEBAR_SECTION = "/" + Navigation.ToBaseRelativePath(e.Location);
         }
 
         /// <summary>
@@ -115,7 +125,8 @@ namespace ElvaLix.Views.Components
         }
         /// <summary>
         /// This re-navigates to the stored section and re-renders whenever AppStateService raises
-        /// OnChange.
+        /// OnChange. The section follows every location change, so that is the page on screen
+        /// unless a caller has just set a new one.
         /// </summary>
         void RefreshComponent()
         {
@@ -128,6 +139,7 @@ namespace ElvaLix.Views.Components
         public void Dispose()
         {
             AppStateService.OnChange -= RefreshComponent;
+            Navigation.LocationChanged -= LocationChanged;
         }
         public async void OpenOptimize()
         {

@@ -570,7 +570,7 @@ namespace ElvaLix.Views.Pages
             if(string.IsNullOrEmpty(Globals.UserEmail) && string.IsNullOrWhiteSpace(Globals.UserEmail))
             {
                 await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.failed"),
-                Globals.Langu.Term("alert.failed-msg"), "success");
+                Globals.Langu.Term("alert.failed-msg"), "danger");
                 return;
             }
 
@@ -593,7 +593,7 @@ namespace ElvaLix.Views.Pages
             if (string.IsNullOrEmpty(Globals.UserEmail) && string.IsNullOrWhiteSpace(Globals.UserEmail))
             {
                 await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.failed"),
-                Globals.Langu.Term("alert.failed-msg"), "success");
+                Globals.Langu.Term("alert.failed-msg"), "danger");
                 return;
             }
 
@@ -631,7 +631,7 @@ namespace ElvaLix.Views.Pages
             if (string.IsNullOrEmpty(Globals.UserEmail) && string.IsNullOrWhiteSpace(Globals.UserEmail))
             {
                 await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.failed"),
-                Globals.Langu.Term("alert.failed-msg"), "success");
+                Globals.Langu.Term("alert.failed-msg"), "danger");
                 return;
             }
 

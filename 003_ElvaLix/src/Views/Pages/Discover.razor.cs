@@ -159,7 +159,7 @@ public class Discover : ComponentBase
             await FindVideos();
             IsDiscovered = true;
         }
-        else if (YouTuber.CurrentSearchedList.Count > 1)
+        else if (YouTuber.CurrentSearchedList.Count > 0)
         {
             VideoList = _videoList = YouTuber.CurrentSearchedList;
             Keyword = YouTuber.CurrentSearchedKeyword;
@@ -782,7 +782,7 @@ public class Discover : ComponentBase
         if (string.IsNullOrEmpty(Globals.UserEmail) && string.IsNullOrWhiteSpace(Globals.UserEmail))
         {
             // This failure toast uses the "success" style.
-            await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.failed"), Globals.Langu.Term("alert.failed-msg"), "success");
+            await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.failed"), Globals.Langu.Term("alert.failed-msg"), "danger");
             return;
         }
         ShowLoading = true;
@@ -942,7 +942,7 @@ public class Discover : ComponentBase
 
         if (string.IsNullOrEmpty(Globals.UserEmail) && string.IsNullOrWhiteSpace(Globals.UserEmail))
         {
-            await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.failed"), Globals.Langu.Term("alert.failed-msg"), "success");
+            await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.failed"), Globals.Langu.Term("alert.failed-msg"), "danger");
             return;
         }
 
@@ -983,7 +983,7 @@ public class Discover : ComponentBase
 
         if (string.IsNullOrEmpty(Globals.UserEmail) && string.IsNullOrWhiteSpace(Globals.UserEmail))
         {
-            await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.failed"), Globals.Langu.Term("alert.failed-msg"), "success");
+            await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.failed"), Globals.Langu.Term("alert.failed-msg"), "danger");
             return;
         }
 
@@ -1005,7 +1005,7 @@ public class Discover : ComponentBase
 
         if (string.IsNullOrEmpty(Globals.UserEmail) && string.IsNullOrWhiteSpace(Globals.UserEmail))
         {
-            await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.failed"), Globals.Langu.Term("alert.failed-msg"), "success");
+            await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.failed"), Globals.Langu.Term("alert.failed-msg"), "danger");
             return;
         }
 
@@ -1040,7 +1040,7 @@ public class Discover : ComponentBase
 
         if (string.IsNullOrEmpty(Globals.UserEmail) && string.IsNullOrWhiteSpace(Globals.UserEmail))
         {
-            await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.failed"), Globals.Langu.Term("alert.failed-msg"), "success");
+            await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.failed"), Globals.Langu.Term("alert.failed-msg"), "danger");
             return;
         }
         if (!string.IsNullOrEmpty(description))
@@ -1204,7 +1204,7 @@ public class Discover : ComponentBase
     {
         if (string.IsNullOrEmpty(Globals.UserEmail) && string.IsNullOrWhiteSpace(Globals.UserEmail))
         {
-            await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.failed"), Globals.Langu.Term("alert.failed-msg"), "success");
+            await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.failed"), Globals.Langu.Term("alert.failed-msg"), "danger");
             return;
         }
         ShowLoading = true;
@@ -1666,7 +1666,7 @@ public class Discover : ComponentBase
         if (ShowModalDesc)
         {
             builder.OpenRegion(25);
-            RenderModal(builder, "aiDesLabel", Globals.Langu.Term("modal.descriptionFromAI"), Globals.Langu.Term("nodal.closeThePopup"), "modal-body",
+            RenderModal(builder, "aiDesLabel", Globals.Langu.Term("modal.descriptionFromAI"), Globals.Langu.Term("btn.closeThePopup"), "modal-body",
                 content =>
                 {
                     content.OpenElement(0, "div");

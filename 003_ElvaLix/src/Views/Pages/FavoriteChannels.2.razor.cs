@@ -27,7 +27,7 @@ namespace ElvaLix.Views.Pages
                         if (res != null)
                         {
                             // An absent next token becomes "", which ends the do-while after this
-                            // page.
+                            // page. A page that comes back null ends it too.
                             pagetoken = res.nextPageToken ?? "";
 
                             foreach (var item in res.items)
@@ -105,7 +105,7 @@ namespace ElvaLix.Views.Pages
                                 }
                             }
                         }
-                    } while (!string.IsNullOrEmpty(pagetoken));
+                    } while (res != null && !string.IsNullOrEmpty(pagetoken));
                 }
             }
             catch (Exception)

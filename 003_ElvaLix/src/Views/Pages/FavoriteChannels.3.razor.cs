@@ -598,7 +598,7 @@ namespace ElvaLix.Views.Pages
             // email stops the request.
             if (string.IsNullOrEmpty(Globals.UserEmail) && string.IsNullOrWhiteSpace(Globals.UserEmail))
             {
-                await JS.InvokeVoidAsync("addToast", $"{Globals.Langu.Term("alert.failed")}", $"{Globals.Langu.Term("alert.failed-msg")}", "success");
+                await JS.InvokeVoidAsync("addToast", $"{Globals.Langu.Term("alert.failed")}", $"{Globals.Langu.Term("alert.failed-msg")}", "danger");
                 return;
             }
 
@@ -639,7 +639,7 @@ namespace ElvaLix.Views.Pages
 
             if (string.IsNullOrEmpty(Globals.UserEmail) && string.IsNullOrWhiteSpace(Globals.UserEmail))
             {
-                await JS.InvokeVoidAsync("addToast", $"{Globals.Langu.Term("alert.failed")}", $"{Globals.Langu.Term("alert.failed-msg")}", "success");
+                await JS.InvokeVoidAsync("addToast", $"{Globals.Langu.Term("alert.failed")}", $"{Globals.Langu.Term("alert.failed-msg")}", "danger");
                 return;
             }
 
@@ -795,7 +795,7 @@ namespace ElvaLix.Views.Pages
 
             if (string.IsNullOrEmpty(Globals.UserEmail) && string.IsNullOrWhiteSpace(Globals.UserEmail))
             {
-                await JS.InvokeVoidAsync("addToast", $"{Globals.Langu.Term("alert.failed")}", $"{Globals.Langu.Term("alert.failed-msg")}", "success");
+                await JS.InvokeVoidAsync("addToast", $"{Globals.Langu.Term("alert.failed")}", $"{Globals.Langu.Term("alert.failed-msg")}", "danger");
                 return;
             }
 
@@ -824,7 +824,7 @@ namespace ElvaLix.Views.Pages
 
             if (string.IsNullOrEmpty(Globals.UserEmail) && string.IsNullOrWhiteSpace(Globals.UserEmail))
             {
-                await JS.InvokeVoidAsync("addToast", $"{Globals.Langu.Term("alert.failed")}", $"{Globals.Langu.Term("alert.failed-msg")}", "success");
+                await JS.InvokeVoidAsync("addToast", $"{Globals.Langu.Term("alert.failed")}", $"{Globals.Langu.Term("alert.failed-msg")}", "danger");
                 return;
             }
 
@@ -860,7 +860,7 @@ namespace ElvaLix.Views.Pages
 
             if (string.IsNullOrEmpty(Globals.UserEmail) && string.IsNullOrWhiteSpace(Globals.UserEmail))
             {
-                await JS.InvokeVoidAsync("addToast", $"{Globals.Langu.Term("alert.failed")}", $"{Globals.Langu.Term("alert.failed-msg")}", "success");
+                await JS.InvokeVoidAsync("addToast", $"{Globals.Langu.Term("alert.failed")}", $"{Globals.Langu.Term("alert.failed-msg")}", "danger");
                 return;
             }
 

@@ -269,7 +269,7 @@ public partial class FavoriteHashtag : LayoutComponentBase
         // email.
         if (string.IsNullOrEmpty(Globals.UserEmail) && string.IsNullOrWhiteSpace(Globals.UserEmail))
         {
-            await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.failed"), Globals.Langu.Term("alert.failed-msg"), "success");
+            await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.failed"), Globals.Langu.Term("alert.failed-msg"), "danger");
             return;
         }
         ShowLoading = true;

@@ -70,7 +70,7 @@ namespace ElvaLix.Views.Pages
             {
                 // Generating needs a signed-in email. Without one, the toast is shown and no
                 // request is made.
-                await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.failed"), Globals.Langu.Term("alert.failed-msg"), "success");
+                await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.failed"), Globals.Langu.Term("alert.failed-msg"), "danger");
                 return;
             }
 

@@ -33,9 +33,8 @@ public class HashtagFinder : ComponentBase
         else
         {
             // Restores the last results kept in the static lists on API.YouTuber, so a bare route
-            // shows them again after navigating away. A single saved item is not enough: the check
-            // needs more than one entry in either list.
-            if (API.YouTuber.FoundHashtag.Count > 1 || API.YouTuber.FoundVdoHashtag.Count > 1)
+            // shows them again after navigating away, when either list holds an entry.
+            if (API.YouTuber.FoundHashtag.Count > 0 || API.YouTuber.FoundVdoHashtag.Count > 0)
             {
                 // Both fields now point at the same lists as the static fields. Later adds and
                 // clears on ListHashtags or ListVdoHashtags therefore also change what the next
@@ -115,7 +114,7 @@ public class HashtagFinder : ComponentBase
         // spaces gets through.
         if (string.IsNullOrEmpty(Globals.UserEmail) && string.IsNullOrWhiteSpace(Globals.UserEmail))
         {
-            await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.failed"), Globals.Langu.Term("alert.failed-msg"), "success");
+            await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.failed"), Globals.Langu.Term("alert.failed-msg"), "danger");
             return;
         }
 
@@ -325,7 +324,7 @@ public class HashtagFinder : ComponentBase
         }
         if (string.IsNullOrEmpty(Globals.UserEmail) && string.IsNullOrWhiteSpace(Globals.UserEmail))
         {
-            await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.failed"), Globals.Langu.Term("alert.failed-msg"), "success");
+            await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.failed"), Globals.Langu.Term("alert.failed-msg"), "danger");
             return;
         }
 

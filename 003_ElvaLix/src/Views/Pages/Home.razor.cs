@@ -174,7 +174,7 @@ public class Home : ComponentBase
 		}
 		if (string.IsNullOrEmpty(Globals.UserEmail) && string.IsNullOrWhiteSpace(Globals.UserEmail))
 		{
-			await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.failed"), Globals.Langu.Term("alert.failed-msg"), "success");
+			await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.failed"), Globals.Langu.Term("alert.failed-msg"), "danger");
 			return;
 		}
 		if (!string.IsNullOrEmpty(Keyword))
@@ -184,10 +184,19 @@ public class Home : ComponentBase
 				AppStateService.TogglePopup();
 				return;
 			}
-			// The overlay is shown while the AI call runs. If GetKeywords throws, ShowLoading
-			// stays true and the dialog does not open.
+			// The overlay is shown while the AI call runs. If GetKeywords throws, the overlay is
+			// cleared, a failure toast is shown and the dialog does not open.
 			ShowLoading = true;
-			Tags = await GetKeywords(Keyword);
+			try
+			{
+				Tags = await GetKeywords(Keyword);
+			}
+			catch (Exception)
+			{
+				ShowLoading = false;
+				await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.failed"), Globals.Langu.Term("alert.failed-msg"), "danger");
+				return;
+			}
 			ShowLoading = false;
 			ShowSuggestedAIKeywords = true;
 			// Needed because this handler awaits JS and AI calls. It makes sure the dialog opens

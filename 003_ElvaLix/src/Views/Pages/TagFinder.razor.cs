@@ -61,7 +61,7 @@ public partial class TagFinder
 
     /// <summary>
     /// A tag in the route runs a search straight away. Otherwise, results kept in YouTuber's static
-    /// lists from an earlier visit are shown again, but only when a list has more than one entry.
+    /// lists from an earlier visit are shown again, when either list holds an entry.
     /// History and groups load last, so a search started from the route already shows up in the
     /// history.
     /// </summary>
@@ -72,7 +72,7 @@ public partial class TagFinder
             SearchedKeyword = Tag;
             await FindTags();
         }
-        else if (YouTuber.FoundTags.Count > 1 || YouTuber.FoundVdoTags.Count > 1)
+        else if (YouTuber.FoundTags.Count > 0 || YouTuber.FoundVdoTags.Count > 0)
         {
             ListTags = YouTuber.FoundTags;
             ListVdoTags = YouTuber.FoundVdoTags;
@@ -150,7 +150,7 @@ public partial class TagFinder
             //check if user is logged in
             if (string.IsNullOrEmpty(Globals.UserEmail) && string.IsNullOrWhiteSpace(Globals.UserEmail))
             {
-                await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.failed"), Globals.Langu.Term("alert.failed-msg"), "success");
+                await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.failed"), Globals.Langu.Term("alert.failed-msg"), "danger");
                 return;
             }
             if (!string.IsNullOrEmpty(SearchedKeyword))
@@ -159,7 +159,17 @@ public partial class TagFinder
                 LastTag lastTag = new LastTag();
                 lastTag.Tag = SearchedKeyword.Trim();
                 Db.LastTagMgr.Add(lastTag);
-                ListAITags = await FindWithAI(SearchedKeyword);
+                try
+                {
+                    ListAITags = await FindWithAI(SearchedKeyword);
+                }
+                catch (Exception)
+                {
+                    // A failed AI request clears the overlay and shows a failure toast.
+                    ShowLoading = false;
+                    await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.failed"), Globals.Langu.Term("alert.failed-msg"), "danger");
+                    return;
+                }
 
                 // Hides the history panel while results are on screen. ClearResult shows it again.
                 HasKeywordSearchEarlier = false;
@@ -321,7 +331,7 @@ public partial class TagFinder
 
             // Fetch video information for the given keyword
             var videos = await youTuber.GetVideosForKeyword(keyword, maxresults);
-            if (videos.Count == 0 || videos == null)
+            if (videos == null || videos.Count == 0)
             {
                 await JS.InvokeVoidAsync("addToast",
                     Globals.Langu.Term("alert.pleaseWait"), Globals.Langu.Term("alert.findingVideoInformationUsingYtdl"), "warning");
@@ -383,7 +393,7 @@ public partial class TagFinder
             //check if user is logged in
             if (string.IsNullOrEmpty(Globals.UserEmail) && string.IsNullOrWhiteSpace(Globals.UserEmail))
             {
-                await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.failed"), Globals.Langu.Term("alert.failed-msg"), "success");
+                await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.failed"), Globals.Langu.Term("alert.failed-msg"), "danger");
                 return;
             }
             else

@@ -683,8 +683,7 @@ namespace ElvaLix.Views.Shared
             Microsoft.Maui.Controls.Application.Current.Quit();
         }
         /// <summary>
-        /// Closes the connection popup. The two older-edition dialogs also bind their "close app"
-        /// buttons to this handler.
+        /// Closes the connection popup.
         /// </summary>
         private void OkInternet_Click()
         {
@@ -1533,7 +1532,7 @@ namespace ElvaLix.Views.Shared
                 builder.AddAttribute(573, "type", "button");
                 builder.AddAttribute(574, "class", "btn btn-secondary");
                 builder.AddAttribute(575, "id", "close-modal");
-                builder.AddAttribute(576, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OkInternet_Click));
+                builder.AddAttribute(576, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => Microsoft.Maui.Controls.Application.Current.Quit()));
                 builder.AddAttribute(577, CssScope);
                 builder.AddContent(578, Globals.Langu.Term("main.closeApp"));
                 builder.CloseElement();
@@ -1600,7 +1599,7 @@ namespace ElvaLix.Views.Shared
                 builder.AddAttribute(624, "type", "button");
                 builder.AddAttribute(625, "class", "btn btn-secondary");
                 builder.AddAttribute(626, "id", "close-modal");
-                builder.AddAttribute(627, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OkInternet_Click));
+                builder.AddAttribute(627, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => Microsoft.Maui.Controls.Application.Current.Quit()));
                 builder.AddAttribute(628, CssScope);
                 builder.AddContent(629, Globals.Langu.Term("main.closeApp"));
                 builder.CloseElement();
