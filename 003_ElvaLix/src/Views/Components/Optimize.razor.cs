@@ -943,6 +943,9 @@ namespace ElvaLix.Views.Components
                 API.DailyMotion dm = new API.DailyMotion(channel.AppId, channel.AppSecret, channel.Refresh_Token, "", "");
                 Globals.ShowDailyMotionUploadProgress = true;
                 uploadinfo.DMVideoId = await dm.GetFileUploadResponse(uploadinfo.FilePath, uploadinfo);
+                // An empty id means the upload was refused; the catch below records it as failed.
+                if (string.IsNullOrEmpty(uploadinfo.DMVideoId))
+                    throw new Exception(Globals.ErrorName);
 
                 bool completed = UpdateTask(uploadinfo);
 
@@ -978,6 +981,9 @@ namespace ElvaLix.Views.Components
                 {
                     Globals.ShowVimeoUploadProgress = true;
                     uploadinfo.VMVideoId = await vm.UploadVideoAsync(uploadinfo);
+                    // An empty id means the upload failed; the catch below records it as failed.
+                    if (string.IsNullOrEmpty(uploadinfo.VMVideoId))
+                        throw new Exception(Globals.ErrorName);
                     bool completed = UpdateTask(uploadinfo);
                     await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.videoUploaded"), $"{Globals.Langu.Term("alert.videoUploadedSuccessfullyTo")} {channel?.Title} . {Globals.Langu.Term("alert.itWillTakeSometimeToShowUp")}", "success");
                 }
