@@ -781,9 +781,9 @@ namespace ElvaLix.Views.Components
 
         /// <summary>
         /// Each call replaces the earlier timer with a new one that fires at once and then every
-        /// 20000 ms. The
-        /// _isTaskRunning flag keeps a tick from starting a second pass while an earlier one is
-        /// still awaiting, so at most one pending task is processed at a time from this component.
+        /// 20000 ms. The _isTaskRunning flag keeps a tick from starting a second pass while an
+        /// earlier one is still awaiting, so at most one pending task is processed at a time from
+        /// this component.
         /// </summary>
         public void StartUploading()
         {
