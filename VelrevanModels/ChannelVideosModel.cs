@@ -2,7 +2,6 @@ using SQLite;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static SQLite.SQLite3;
 
 namespace VelrevanModels
 {

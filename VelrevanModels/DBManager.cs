@@ -16,7 +16,7 @@ namespace VelrevanModels
         /// Example: on Windows this resolves to a path ending in Valtevia, then PeldaRa 6,
         /// then peldara6.db under the roaming application-data folder.
         /// </summary>
-        private string DbFilePath = (Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), Globals.COMPANY_NAME,Globals.APP_NAME, Globals.DB_FILE)) ?? "";
+        private string DbFilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), Globals.COMPANY_NAME,Globals.APP_NAME, Globals.DB_FILE);
 
         public ChannelVideosModel ChannelVideosMgr { get; }
         public FavHashTagModel FavHashTagMgr { get; }

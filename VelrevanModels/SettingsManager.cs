@@ -36,7 +36,7 @@ public class SettingsManager {
     /// Setting with Id 0.
     /// </summary>
     public Setting Get(string key, string? defaultVal=null){
-        var data = DbConn.Table<Setting>().FirstOrDefault(setti=>setti.Key==key);
+        var data = DbConn.Table<Setting>().FirstOrDefault(setting=>setting.Key==key);
         if(data==null && defaultVal!=null)
             return new Setting(){Key=key, Value=defaultVal};
         else
