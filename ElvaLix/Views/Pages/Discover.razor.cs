@@ -781,7 +781,6 @@ public class Discover : ComponentBase
         // passes this check.
         if (string.IsNullOrEmpty(Globals.UserEmail) && string.IsNullOrWhiteSpace(Globals.UserEmail))
         {
-            // This failure toast uses the "success" style.
             await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.failed"), Globals.Langu.Term("alert.failed-msg"), "danger");
             return;
         }
