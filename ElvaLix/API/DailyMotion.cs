@@ -170,15 +170,14 @@ namespace ElvaLix.API
         {
             // The token returned here, not Accesstoken, is what the upload, create and publish
             // steps authorize with.
-            var refreshedtok = await GetRefreshToken();
-            RefreshedToken = refreshedtok;
+            RefreshedToken = await GetRefreshToken();
 
             _uploadvideo = uploadedVideo;
 
             {
-                var upload_Url = await GetFileUploadUrl(RefreshedToken);
+                var uploadUrl = await GetFileUploadUrl(RefreshedToken);
                 // A refused upload-address request gives no address, so nothing can be sent.
-                if (upload_Url == null)
+                if (uploadUrl == null)
                     return string.Empty;
                 {
                     // The shared HttpClient carries this header for every later request made
@@ -207,7 +206,7 @@ namespace ElvaLix.API
                         content.Add(fileContent, "file", Path.GetFileName(fileToUpload));
     
                         // Send the multipart form data
-                        var responseTask = _client.PostAsync(upload_Url, content);
+                        var responseTask = _client.PostAsync(uploadUrl, content);
                         // PostAsync is started without awaiting so this loop can poll progress
                         // until the upload task finishes, whether it succeeds, fails or is
                         // cancelled.
@@ -237,14 +236,13 @@ namespace ElvaLix.API
                             // DailyMotionId is used as the user segment of the create-video URL,
                             // and the url field of the upload response is the source the video
                             // entry is built from.
-                            string v_id = await CreateVideoObjectAsync(_uploadvideo.DailyMotionId, d.url.ToString());
+                            string createdVideoId = await CreateVideoObjectAsync(_uploadvideo.DailyMotionId, d.url.ToString());
 
                             // Publishing depends on the id returned by CreateVideoObjectAsync. If
                             // creation failed, that id is an empty string and nothing is published.
-                            if (string.IsNullOrEmpty(v_id))
+                            if (string.IsNullOrEmpty(createdVideoId))
                                 return string.Empty;
-                            var v = await PublishVideoAsync(v_id);
-                            return v;
+                            return await PublishVideoAsync(createdVideoId);
                         }
                         else
                         {

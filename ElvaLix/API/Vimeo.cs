@@ -206,8 +206,7 @@ namespace ElvaLix.API
                 throw new Exception(errorMessage);
             }
             var json = await response.Content.ReadAsStringAsync();
-            var results = JsonConvert.DeserializeObject(json);
-            return results;
+            return JsonConvert.DeserializeObject(json);
         }
 
         public async Task<string> GetUserQuotaAsync()
@@ -240,13 +239,13 @@ namespace ElvaLix.API
                 Globals.IsBusy = false;
                 // On failure the exception message is returned where a quota value is expected.
                 // Only Globals.IsError tells the two apart.
-                return ex.Message.ToString();
+                return ex.Message;
             }
             catch (Exception ex1)
             {
                 Globals.IsError = true;
                 Globals.ErrorName = ex1.Message;
-                return ex1.Message.ToString();
+                return ex1.Message;
             }
 
             // An empty string means a non-success status or a null JSON body.
@@ -407,21 +406,21 @@ namespace ElvaLix.API
             string api_url = string.Format("https://api.vimeo.com/videos/{0}", videoId);
 
             // Construct the request body with the new metadata
-            var jsonData = new Dictionary<string, string>();
+            var metadata = new Dictionary<string, string>();
             // A title of 128 or more characters is cut to its first 128. The description is cut at
             // 5000 characters in the same way.
             if (upload.Title.Length < 128)
-                jsonData["name"] = upload.Title;
+                metadata["name"] = upload.Title;
             else
-                jsonData["name"] = upload.Title.Substring(0, 128);
+                metadata["name"] = upload.Title.Substring(0, 128);
             if (upload.Description.Length < 5000)
-                jsonData["description"] = upload.Description;
+                metadata["description"] = upload.Description;
             else
-                jsonData["description"] = upload.Description.Substring(0, 5000);
+                metadata["description"] = upload.Description.Substring(0, 5000);
 
             try
             {
-                FormUrlEncodedContent formData = new FormUrlEncodedContent(jsonData);
+                FormUrlEncodedContent formData = new FormUrlEncodedContent(metadata);
                 var response = await _client.PatchAsync(api_url, formData);
                 response.EnsureSuccessStatusCode();
                 var json2 = await response.Content.ReadAsStringAsync();

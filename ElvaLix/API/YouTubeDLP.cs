@@ -81,8 +81,7 @@ namespace ElvaLix.API
 			options.ListFormats = false;
 			options.SkipDownload = true;
 			RunResult<VideoData> result = await _ytDl.RunVideoDataFetch(url);
-			var data = result.Data;
-			return data;
+			return result.Data;
 		}
     }
 }

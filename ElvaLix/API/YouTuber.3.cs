@@ -34,8 +34,7 @@ namespace ElvaLix.API
             List<VideoInfo> _videos = new List<VideoInfo>();
             string sNextPageToken = null;
             var key = Globals.IsDefaultSettings ? APIKEY_YOUTUBE : Globals.UserApiKey;
-            string s = YT_BASE_URL + resource;
-            string uri = $"{s}?part=snippet&maxResults={pageQty}&type=video&key={key}";
+            string uri = $"{YT_BASE_URL}{resource}?part=snippet&maxResults={pageQty}&type=video&key={key}";
 
             foreach (KeyValuePair<string, string> parameter in parameters)
             {
@@ -69,7 +68,7 @@ namespace ElvaLix.API
                         // _rank is a class field, so ranks continue across pages and calls.
                         videoInfo.Rank = _rank;
                         videoInfo.Thumbnail = tubeThumb.Replace("[id]", videoInfo.VideoID);
-                        videoInfo.URL = GOOG_VID_TAGS + videoInfo.VideoID;
+                        videoInfo.URL = YT_WATCH_URL + videoInfo.VideoID;
 
                         // Items without a video ID are skipped but still advance the rank.
                         if (!string.IsNullOrEmpty(videoInfo.VideoID))

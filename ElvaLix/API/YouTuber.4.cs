@@ -21,8 +21,7 @@ namespace ElvaLix.API
         {
             List<VideoInfo> _videos = new List<VideoInfo>();
             var yApiKey = Globals.IsDefaultSettings ? APIKEY_YOUTUBE : Globals.UserApiKey;
-            var str = YouTuber.YT_BASE_URL + resource;
-            var restUrl = $"{str}?part=snippet&maxResults={qty}&pageToken={nextPageToken}&key={yApiKey}";
+            var restUrl = $"{YouTuber.YT_BASE_URL}{resource}?part=snippet&maxResults={qty}&pageToken={nextPageToken}&key={yApiKey}";
             foreach (var param in parameters)
             {
                 // Parameter keys are appended as given; values are URL-encoded, as on the first
@@ -50,7 +49,7 @@ namespace ElvaLix.API
                         // restarting at one.
                         video.Rank = _rank;
                         video.Thumbnail = tubeThumb.Replace("[id]", video.VideoID);
-                        video.URL = GOOG_VID_TAGS + video.VideoID;
+                        video.URL = YT_WATCH_URL + video.VideoID;
 
                         // Hits without a videoId are skipped but still advance _rank.
                         if (!string.IsNullOrEmpty(video.VideoID))

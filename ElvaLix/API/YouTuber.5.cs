@@ -39,11 +39,11 @@ namespace ElvaLix.API
                 }
 
                 var json = await response.Content.ReadAsStringAsync();
-                dynamic stuff = Newtonsoft.Json.Linq.JObject.Parse(json);
+                dynamic responseObject = Newtonsoft.Json.Linq.JObject.Parse(json);
 
-                if (stuff != null && stuff.items != null)
+                if (responseObject != null && responseObject.items != null)
                 {
-                    foreach (var item in stuff.items)
+                    foreach (var item in responseObject.items)
                     {
                         string vid = item.id;
                         // Relies on every returned id matching an input video; an unmatched id
@@ -116,10 +116,9 @@ namespace ElvaLix.API
                             videos[index].CommentCount = 0;
                         }
                         // get channel ID
-                        VideoInfo vi = videos[index];
-                        vi.ChannelID = item.snippet.channelId;
+                        videos[index].ChannelID = item.snippet.channelId;
                         // get channel name
-                        vi.ChannelTitle = item.snippet.channelTitle;
+                        videos[index].ChannelTitle = item.snippet.channelTitle;
                     }
                 }
             }

@@ -32,25 +32,25 @@ namespace ElvaLix.API
         /// <returns></returns>
         public Dictionary<string, int> GetRankingDifficulty(List<VideoInfo> videos, string keyword)
         {
-            List<int> ints = new List<int>();
+            List<int> scores = new List<int>();
             foreach (var vi in videos)
             {
                 int result = Convert.ToInt32(CalcRankingDifficulty(vi, keyword));
-                ints.Add(result);
+                scores.Add(result);
             }
 
             int top = 0;
             int last = 0;
 
-            if (ints.Any())
+            if (scores.Any())
             {
                 // "last" is the score of the final video in the list order, not the lowest score.
                 // An empty list gives 0 for both values.
-                last = ints[ints.Count - 1];
+                last = scores[scores.Count - 1];
             }
 
 
-            foreach (var number in ints)
+            foreach (var number in scores)
             {
                 if (number > top)
                 {
@@ -84,15 +84,15 @@ namespace ElvaLix.API
             // Each count is scaled down by its own divisor. For example, 70000 views, 600 likes
             // and 40 comments give 100, 100 and 10.
             long score = video.ViewCount / 700;
-            long score2 = video.NumLikes / 6;
-            long score3 = video.CommentCount / 4;
+            long likeScore = video.NumLikes / 6;
+            long commentScore = video.CommentCount / 4;
 
             // When the keyword is missing from the title, the view and like parts are halved but
             // the comment part is not.
             if (!video.Title.ToLower().Contains(keyword.ToLower()))
             {
                 score = score / 2;
-                score2 = score2 / 2;
+                likeScore = likeScore / 2;
             }
 
             if (video.Description != null)
@@ -101,15 +101,15 @@ namespace ElvaLix.API
                 {
                     // Each part gets a 20% bonus, so a part of 150 becomes 180.
                     score = score + ((score * 20) / 100);
-                    score2 = score2 + ((score2 * 20) / 100);
-                    score3 = score3 + ((score3 * 20) / 100);
+                    likeScore = likeScore + ((likeScore * 20) / 100);
+                    commentScore = commentScore + ((commentScore * 20) / 100);
                 }
             }
 
             // The weighted sum is averaged over three parts and clamped to 0 to 100. With the
             // parts 100, 100 and 10, the result is (100 + 120 + 13) / 3 = 77. The cast to int
             // overflows when the weighted sum is very large.
-            score = (int)(score + (score2 * 1.2) + (score3 * 1.3)) / 3;
+            score = (int)(score + (likeScore * 1.2) + (commentScore * 1.3)) / 3;
             if (score <= 0)
             {
                 score = 0;
@@ -120,7 +120,7 @@ namespace ElvaLix.API
                 score = 100;
             }
 
-            return (long)score;
+            return score;
         }
 
         public async Task<JObject> GetYoutubeRequest(string endpoint, Dictionary<string, string> param)
@@ -190,11 +190,11 @@ namespace ElvaLix.API
                 dynamic jsonAccess = JObject.Parse(responseBody);
                 string access_token = jsonAccess.access_token;
 
-                dynamic refreToken = jsonAccess.refresh_token;
+                dynamic refreshToken = jsonAccess.refresh_token;
 
                 // The refresh token from the response is stored in a field. If the response has no
                 // refresh token, the stored value becomes null.
-                RefresToken = refreToken;
+                RefresToken = refreshToken;
 
                 return access_token;
             }
@@ -329,8 +329,8 @@ namespace ElvaLix.API
                         {
                             // The last chunk ends at the file's end. For example, with a 600 KB
                             // file the third chunk runs from byte 524288 up to byte 614399.
-                            long cnl = Math.Min(firstByte + chunkSize, totalContentLength);
-                            long length = cnl - firstByte;
+                            long chunkEnd = Math.Min(firstByte + chunkSize, totalContentLength);
+                            long length = chunkEnd - firstByte;
 
                             // The chunk's file bytes go in the body, and Content-Range describes
                             // their place in the file.
@@ -341,15 +341,14 @@ namespace ElvaLix.API
                             fileStream.ReadExactly(chunk);
                             chunkRequest.Content = new ByteArrayContent(chunk);
                             chunkRequest.Headers.Add("X-Upload-Content-Type", "video/*");
-                            chunkRequest.Content.Headers.ContentRange = new ContentRangeHeaderValue(firstByte, cnl - 1, totalContentLength);
+                            chunkRequest.Content.Headers.ContentRange = new ContentRangeHeaderValue(firstByte, chunkEnd - 1, totalContentLength);
 
 
                             using var chunkResponse = await _client.SendAsync(chunkRequest);
 
                             firstByte += length;
 
-                            double cc = ((double)firstByte / (double)fileStream.Length) * 100;
-                            Globals.PercentYouTubeUpload = cc;
+                            Globals.PercentYouTubeUpload = ((double)firstByte / fileStream.Length) * 100;
 
                             if (chunkResponse.IsSuccessStatusCode)
                             {
@@ -387,8 +386,8 @@ namespace ElvaLix.API
             {
                 Globals.IsError = true;
                 Globals.IsBusy = false;
-                Globals.ErrorName = ex.Message.ToString();
-                return ex.Message.ToString();
+                Globals.ErrorName = ex.Message;
+                return ex.Message;
             }
             finally
             {
@@ -432,15 +431,15 @@ namespace ElvaLix.API
 
         public async Task<dynamic> GetVideosForChannels(string channelID, string pageToken, int pagesize)
         {
-            string ap = "";
+            string apiKey = "";
 
             if (!Globals.IsDefaultSettings)
             {
-                ap = Globals.UserApiKey;
+                apiKey = Globals.UserApiKey;
             }
             else
             {
-                ap = APIKEY_YOUTUBE;
+                apiKey = APIKEY_YOUTUBE;
             }
 
             var parameters = new Dictionary<string, string>
@@ -450,7 +449,7 @@ namespace ElvaLix.API
                 { "maxResults", pagesize.ToString() },// maxResult
                 { "order", "date" },
                 { "type", "video" },
-                { "key", ap }
+                { "key", apiKey }
             };
 
             // The page token is sent only when present, so an empty or null token asks for the

@@ -126,7 +126,7 @@ namespace ElvaLix.API
             if (host == "youtu.be" || url.Contains("shorts"))
             {
                 // it is youtu.be/{ID}
-                return (myUri.Segments[myUri.Segments.Count() - 1].ToString());
+                return (myUri.Segments[myUri.Segments.Count() - 1]);
             }
             
             // Is a youtube video url
@@ -144,11 +144,11 @@ namespace ElvaLix.API
             var doc = await AngleSharp.BrowsingContextExtensions.OpenAsync(context, req => req.Content(html));
             // The channel ID is read from the page's canonical link, whose last path segment is
             // the ID.
-            var cellSelector = doc.QuerySelector("link[rel=canonical]");
-            var urlChannel = new Uri(cellSelector.GetAttribute("href"));
+            var canonicalLink = doc.QuerySelector("link[rel=canonical]");
+            var urlChannel = new Uri(canonicalLink.GetAttribute("href"));
             // The last entry of Segments is the final path piece with no trailing slash, because
             // it is the end of the path.
-            return (urlChannel.Segments[urlChannel.Segments.Count() - 1].ToString());
+            return (urlChannel.Segments[urlChannel.Segments.Count() - 1]);
 
         }
         public async Task<dynamic> GetChannelDetails(string channelid)
@@ -161,8 +161,7 @@ namespace ElvaLix.API
             };
             // Asks the "channels" endpoint for both snippet and statistics of the one channel ID
             // passed in.
-            var resultado = await GetYTApiResult("channels", parms);
-            return resultado;
+            return await GetYTApiResult("channels", parms);
         }
 
         #region "SUGGESTIONS FUNCTIONS"
@@ -174,8 +173,8 @@ namespace ElvaLix.API
             {
                 // A proxy is picked at random from the list on every call, so repeated lookups
                 // spread across the servers.
-                int s = _random.Next(ProxyServersList.Count);
-                result = await GetHashTagPage(hashtag, ProxyServersList[s]);
+                int proxyIndex = _random.Next(ProxyServersList.Count);
+                result = await GetHashTagPage(hashtag, ProxyServersList[proxyIndex]);
             }
             else
             {
@@ -203,28 +202,27 @@ namespace ElvaLix.API
         }
         public async Task<List<string>> GetSuggestedTags(string keyword)
         {
-            List<string> keyw1 = new List<string>();
-            List<string> keyw2 = new List<string>();
-            List<string> keyw3 = new List<string>();
+            List<string> suggestions = new List<string>();
+            List<string> youtubeSuggestions = new List<string>();
+            List<string> bingSuggestions = new List<string>();
 
-            keyw1 = await GetSuggestedGoogle(keyword);
-            keyw2 = await GetSuggestedYoutube(keyword);
-            keyw3 = await GetSuggestedBing(keyword);
+            suggestions = await GetSuggestedGoogle(keyword);
+            youtubeSuggestions = await GetSuggestedYoutube(keyword);
+            bingSuggestions = await GetSuggestedBing(keyword);
 
-            keyw1.AddRange(keyw2);
-            keyw1.AddRange(keyw3);
+            suggestions.AddRange(youtubeSuggestions);
+            suggestions.AddRange(bingSuggestions);
             // Distinct keeps the first occurrence and compares case-sensitively, so Google results
             // come first, then YouTube, then Bing.
-            return keyw1.Distinct().ToList();
+            return suggestions.Distinct().ToList();
         }
         public async Task<string> GetHashTagPage(string keyword, Proxy proxy = null)
         {
             const string URL = "https://all-hashtag.com/library/contents/ajax_generator.php";
             const string userAgent = "Mozilla/5.0 (iPhone; CPU iPhone OS 10_3 like Mac OS X) AppleWebKit/602.1.50 (KHTML, like Gecko) CriOS/56.0.2924.75 Mobile/14E5239e Safari/602.1";
-            var keywordStr = keyword;
             var formContent = new FormUrlEncodedContent(new[]
                  {
-                    new KeyValuePair<string, string>("keyword", keywordStr),
+                    new KeyValuePair<string, string>("keyword", keyword),
                     new KeyValuePair<string, string>("filter", "genre")
                 });
             using var handler = new HttpClientHandler();
@@ -271,14 +269,14 @@ namespace ElvaLix.API
                 DataPage = await GetWebPageData(url);
             }
             
-            string ss = System.Text.RegularExpressions.Regex.Unescape(DataPage);
+            string text = System.Text.RegularExpressions.Regex.Unescape(DataPage);
             // Keep only the suggestion array: what follows the first ",[" up to its closing "]".
             // The subtype numbers after it are left out, so digits in a suggestion stay.
-            ss = ss.Substring(ss.IndexOf(",[") + 2);
-            ss = ss.Substring(0, ss.IndexOf("]"));
-            ss = ss.Replace("\"", "").Replace("\\u043", "");
+            text = text.Substring(text.IndexOf(",[") + 2);
+            text = text.Substring(0, text.IndexOf("]"));
+            text = text.Replace("\"", "").Replace("\\u043", "");
             // RemoveEmptyEntries keeps blanks, such as an empty array, out of the result.
-            return ss.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries).ToList();
+            return text.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries).ToList();
         }
         public async Task<List<string>> GetSuggestedYoutube(string keyword)
         {
@@ -288,35 +286,35 @@ namespace ElvaLix.API
             string DataPage;
             if (UseProxy)
             {
-                int s = _random.Next(ProxyServersList.Count);
-                DataPage = await GetWebPageData(url, ProxyServersList[s]);
+                int proxyIndex = _random.Next(ProxyServersList.Count);
+                DataPage = await GetWebPageData(url, ProxyServersList[proxyIndex]);
             }
             else
             {
                 DataPage = await GetWebPageData(url);
             }
-            string ss2 = System.Text.RegularExpressions.Regex.Unescape(DataPage);
-            string[] quotedContent = GetQuotedContentAsArray(ss2);
-            List<string> keyw2 = new List<string>();
-            foreach (string kk in quotedContent)
+            string text = System.Text.RegularExpressions.Regex.Unescape(DataPage);
+            string[] quotedContent = GetQuotedContentAsArray(text);
+            List<string> suggestions = new List<string>();
+            foreach (string quoted in quotedContent)
             {
-                ss2 = kk;
-                if (kk.Contains(@"\u0E"))
+                text = quoted;
+                if (quoted.Contains(@"\u0E"))
                 {
-                    ss2 = kk.Substring(0, kk.IndexOf(@"\u0E") - 1);
+                    text = quoted.Substring(0, quoted.IndexOf(@"\u0E") - 1);
                 }
-                keyw2.Add(ss2.Replace(",0]", "").Replace("\"", "").Replace("[", "").Replace(",0", "").Replace(",", "").Replace("455]", ""));
+                suggestions.Add(text.Replace(",0]", "").Replace("\"", "").Replace("[", "").Replace(",0", "").Replace(",", "").Replace("455]", ""));
             }
-            return keyw2;
+            return suggestions;
         }
         public string[] GetQuotedContentAsArray(string text)
         {
             // Strip every {"k":1,"q":"..."} object first so that its quoted values are not picked
             // up as suggestions by the match below.
-            string nt = System.Text.RegularExpressions.Regex.Replace(text, @"\{\""k\"":1,\""q\"":\""[^\""]+\""\}", "");
+            string strippedText = System.Text.RegularExpressions.Regex.Replace(text, @"\{\""k\"":1,\""q\"":\""[^\""]+\""\}", "");
             // Each match's group 1 is the text between a pair of double quotes, without the quotes
             // themselves.
-            var matches = System.Text.RegularExpressions.Regex.Matches(nt, "\"([^\"]*)\"");
+            var matches = System.Text.RegularExpressions.Regex.Matches(strippedText, "\"([^\"]*)\"");
             string[] output = new string[matches.Count];
             for (int i = 0; i < matches.Count; i++)
             {
@@ -332,14 +330,14 @@ namespace ElvaLix.API
             string DataPage;
             if (UseProxy)
             {
-                int s = _random.Next(ProxyServersList.Count);
-                DataPage = await GetWebPageData(url, ProxyServersList[s]);
+                int proxyIndex = _random.Next(ProxyServersList.Count);
+                DataPage = await GetWebPageData(url, ProxyServersList[proxyIndex]);
             }
             else
             {
                 DataPage = await GetWebPageData(url);
             }
-            var keyw3 = new List<string>();
+            var suggestions = new List<string>();
             bool more = true;
             int idxBase = 0;
 
@@ -355,7 +353,7 @@ namespace ElvaLix.API
                     idxBase = DataPage.IndexOf((@":"""), idxBase) + 2;
                     int idxEND = DataPage.IndexOf((@""","), idxBase);
                     var toInsert = DataPage.Substring(idxBase, idxEND - idxBase);
-                    keyw3.Add(toInsert);
+                    suggestions.Add(toInsert);
                     // Adding 3 moves past the closing quote, the comma and one more character
                     // before searching for the next "Txt" key.
                     idxBase = idxEND + 3;
@@ -367,7 +365,7 @@ namespace ElvaLix.API
                     more = false;
                 }
             } while (more);
-            return keyw3;
+            return suggestions;
         }
         #endregion
 
@@ -375,8 +373,7 @@ namespace ElvaLix.API
         public List<string> GetVideoHashTags(string videodescription)
         {
             // Hashtags are pulled straight from the description text, and no network call is made.
-            List<string> htags = GetHashTagsFromText(videodescription);
-            return htags;
+            return GetHashTagsFromText(videodescription);
         }
         #endregion
     }

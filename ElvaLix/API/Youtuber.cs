@@ -48,7 +48,7 @@ namespace ElvaLix.API
         public const string tubeThumb = "https://i.ytimg.com/vi/[id]/hqdefault.jpg";
         public const string APPLICATION_NAME = "peldara";
         private const string GOOG_VID_KEYWORD_SRCH = "http://gdata.youtube.com/feeds/api/videos?q=";
-        private const string GOOG_VID_TAGS = "http://www.youtube.com/watch?v=";
+        private const string YT_WATCH_URL = "http://www.youtube.com/watch?v=";
         public int _rank = 1;
         public List<Proxy> ProxyServersList { get; set; }
         private Random _random = new Random();
@@ -168,8 +168,7 @@ namespace ElvaLix.API
             }
             // Delegates to the overload that takes the "search" resource name and the built query
             // parameters.
-            var search = await GetVideosForKeyword("search", parameters, qty);
-            return search;
+            return await GetVideosForKeyword("search", parameters, qty);
         }
     }
 
