@@ -408,13 +408,11 @@ namespace ElvaLix
             CreateAppDataPath();
             string appDataPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
 
-            string combinedPath = Path.Combine(
+            return Path.Combine(
                 appDataPath,
                 Globals.COMPANY_NAME,
                 Globals.APP_NAME_WITH_VERSION
             );
-
-            return combinedPath;
         }
 
         /// <summary>

@@ -60,10 +60,9 @@ namespace ElvaLix
             {
                 // Takes the text between the first '=' and the next '&', so the code must be the
                 // first query parameter; "?code=abc&state=x" yields "abc".
-                string _code = e.Url
+                string code = e.Url
          .Split('=')[1]
-         .Split('&')[0]
-         .ToString();
+         .Split('&')[0];
 
                 // Cancelling stops the web view loading the redirect URL itself, since the page is
                 // only needed for its query string. It is set before the first await, while the
@@ -72,7 +71,7 @@ namespace ElvaLix
                 dynamic tokenResponse = null;
                 try
                 {
-                    tokenResponse = await vimeoService.GetAccessTokenAsync(_code);
+                    tokenResponse = await vimeoService.GetAccessTokenAsync(code);
                 }
                 catch (Exception)
                 {
@@ -84,8 +83,7 @@ namespace ElvaLix
                     // Element 2 of the user URI split on '/'; for "/users/123" the parts are "",
                     // "users", "123", giving "123".
                     string channelId = userUrl
-                  .Split('/')[2]
-                  .ToString();
+                  .Split('/')[2];
 
                     // A channel already stored is not saved again, but the window still closes and
                     // the views still refresh.
@@ -106,13 +104,12 @@ namespace ElvaLix
                             SuccessCode = tokenResponse.access_token,
                         };
 
-                        int result = ChannelPageModel.SaveChannelsOrPage(accounts);
+                        ChannelPageModel.SaveChannelsOrPage(accounts);
                   
                     }
                     IsVisible = false;
                     Content = null;
-                    var thisApp = Application.Current;
-                    thisApp.CloseWindow(this.Window);
+                    Application.Current.CloseWindow(this.Window);
 
                 }
 

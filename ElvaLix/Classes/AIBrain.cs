@@ -3,7 +3,6 @@ using Newtonsoft.Json.Linq;
 using System.Net;
 using System.Net.Http.Json;
 using System.Text;
-using static ElvaLix.Classes.AIBrain;
 
 namespace ElvaLix.Classes
 {

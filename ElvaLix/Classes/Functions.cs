@@ -10,8 +10,7 @@ namespace ElvaLix.Classes
         {
             try
             {
-                string result = await _client.GetStringAsync(url);
-                return result;
+                return await _client.GetStringAsync(url);
             }
             catch (Exception ex)
             {
@@ -33,8 +32,7 @@ namespace ElvaLix.Classes
                 {
                     using (var proxyClient = new HttpClient(handler, false))
                     {
-                        string result = await proxyClient.GetStringAsync(url);
-                        return result;
+                        return await proxyClient.GetStringAsync(url);
                     }
                 }
                 catch (Exception ex)

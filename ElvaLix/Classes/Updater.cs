@@ -156,8 +156,7 @@ namespace ElvaLix.Classes
         public async Task DownloadUpdate(string filePath)
         {
             ReadyToInstall = false;
-            string downloadUrl = string.Empty;
-            downloadUrl = Info.DownloadURL;
+            string downloadUrl = Info.DownloadURL;
 
             using (HttpResponseMessage response = await _client.GetAsync(downloadUrl, HttpCompletionOption.ResponseHeadersRead))
             {
