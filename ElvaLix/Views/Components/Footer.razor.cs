@@ -28,12 +28,12 @@ public class Footer : ComponentBase, IDisposable
         AppStateService.OnHover -= StateHasChanged;
     }
 
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        __builder.OpenElement(0, "div");
-        __builder.AddAttribute(1, "class", "footer-sec");
+        builder.OpenElement(0, "div");
+        builder.AddAttribute(1, "class", "footer-sec");
         // The text is read on every render, so each redraw shows the current state value.
-        __builder.AddContent(2, AppStateService.TextToShowOnFooter);
-        __builder.CloseElement();
+        builder.AddContent(2, AppStateService.TextToShowOnFooter);
+        builder.CloseElement();
     }
 }

@@ -70,7 +70,7 @@ namespace ElvaLix.Views.Components
         }
 
         System.Threading.Timer? TaskTimer;
-        VelrevanModels.TaskModel.Task getPendingTask = null;
+        VelrevanModels.TaskModel.Task currentTask = null;
         /// <summary>
         /// Refresh interval in milliseconds for the progress re-render timer.
         /// </summary>
@@ -338,8 +338,8 @@ namespace ElvaLix.Views.Components
 
             // SaveUploadVideo's result is used as the new row id. A value of zero or less means
             // nothing was saved, so no tasks are queued and the form is left as is.
-            int isVideoSaved = Db.UploadVideoMgr.SaveUploadVideo(upload);
-            if (isVideoSaved > 0)
+            int uploadVideoId = Db.UploadVideoMgr.SaveUploadVideo(upload);
+            if (uploadVideoId > 0)
             {
                 List<VelrevanModels.TaskModel.Task> addTask = new List<VelrevanModels.TaskModel.Task>();
 
@@ -349,7 +349,7 @@ namespace ElvaLix.Views.Components
                 if (dailymotionChannel != null)
                 {
                     VelrevanModels.TaskModel.Task task = new VelrevanModels.TaskModel.Task();
-                    task.UploadVideoId = isVideoSaved;
+                    task.UploadVideoId = uploadVideoId;
                     task.AddedOn = DateTime.Now.ToString("yyyy-MM-dd");
                     task.Status = TaskModel.Status.Pending;
                     task.TaskType = TaskModel.TaskType.Dailymotion;
@@ -363,7 +363,7 @@ namespace ElvaLix.Views.Components
                 if (youtubeChannel != null)
                 {
                     VelrevanModels.TaskModel.Task task = new VelrevanModels.TaskModel.Task();
-                    task.UploadVideoId = isVideoSaved;
+                    task.UploadVideoId = uploadVideoId;
                     task.AddedOn = DateTime.Now.ToString("yyyy-MM-dd");
                     task.Status = TaskModel.Status.Pending;
                     task.TaskType = TaskModel.TaskType.YouTube;
@@ -376,7 +376,7 @@ namespace ElvaLix.Views.Components
                 if (vimeoChannel != null)
                 {
                     VelrevanModels.TaskModel.Task task = new VelrevanModels.TaskModel.Task();
-                    task.UploadVideoId = isVideoSaved;
+                    task.UploadVideoId = uploadVideoId;
                     task.AddedOn = DateTime.Now.ToString("yyyy-MM-dd");
                     task.Status = TaskModel.Status.Pending;
                     task.TaskType = TaskModel.TaskType.Vimeo;
@@ -581,11 +581,7 @@ namespace ElvaLix.Views.Components
 
         private async Task<string> GetDescriptionAI(string description)
         {
-            string response;
-
-            response = await Globals.aiBrain.AskAI(AIBrain.ActionEnum.Rewrite_Description, description);
-
-            return response;
+            return await Globals.aiBrain.AskAI(AIBrain.ActionEnum.Rewrite_Description, description);
         }
 
         /// <summary>
@@ -598,7 +594,7 @@ namespace ElvaLix.Views.Components
 
             if (mode == "fromDescription")
             {
-                response = await Globals.aiBrain.AskAI(AIBrain.ActionEnum.Get_Tags_ForDescription, Description.ToString());
+                response = await Globals.aiBrain.AskAI(AIBrain.ActionEnum.Get_Tags_ForDescription, Description);
             }
             else if (mode == "fromKeyword")
             {
@@ -611,9 +607,7 @@ namespace ElvaLix.Views.Components
             }
             response = response.Replace("- ", "");
 
-            List<string> keywords = response.Split(',').ToList();
-
-            return keywords;
+            return response.Split(',').ToList();
         }
 
         private void UseTitle(string title)
@@ -805,7 +799,7 @@ namespace ElvaLix.Views.Components
             }, null, 0, 20000);
         }
 
-        private async Task AssignAllTasks(Object nothing)
+        private async Task AssignAllTasks(Object state)
         {
             await Task.Run(async () =>
             {
@@ -822,38 +816,38 @@ namespace ElvaLix.Views.Components
         {
             if (!_disableTimer)
             {
-                // getPendingTask is kept in a field because UpdateTask reads its ID, type and
+                // currentTask is kept in a field because UpdateTask reads its ID, type and
                 // dates after the upload returns. It must not be replaced before the matching
                 // UpdateTask call.
-                getPendingTask = Db.TaskMgr.GetTasks(TaskModel.Status.Pending);
-                if (getPendingTask != null)
+                currentTask = Db.TaskMgr.GetTasks(TaskModel.Status.Pending);
+                if (currentTask != null)
                 {
-                    var uploadvideo = Db.UploadVideoMgr.GetUploadVideos(getPendingTask.UploadVideoId);
+                    var uploadvideo = Db.UploadVideoMgr.GetUploadVideos(currentTask.UploadVideoId);
                     if (uploadvideo != null)
                     {
                         // Starts the shared 300 ms refresh timer so the progress percentages
                         // written to Globals during the upload are re-rendered. StopTimer halts it
                         // once the switch finishes.
                         StartTimer();
-                        switch (getPendingTask.TaskType)
+                        switch (currentTask.TaskType)
                         {
                             case TaskModel.TaskType.Dailymotion:
                                 // The channel is looked up again by the id stored on the saved
                                 // upload, not taken from the form fields, because the form is
                                 // cleared as soon as the tasks are queued.
-                                VelrevanModels.ChannelPageModel.Accounts Channel = Db.ChannelPageMgr.GetChannel(uploadvideo.DailyMotionId);
-                                await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.uploadingVideo"), $"{Globals.Langu.Term("alert.uploading")} \"{uploadvideo.Title}\" {Globals.Langu.Term("alert.to")} \"{Channel?.Title}\".", "success");
-                                await DailyMotionUploading(Channel, uploadvideo);
+                                VelrevanModels.ChannelPageModel.Accounts channel = Db.ChannelPageMgr.GetChannel(uploadvideo.DailyMotionId);
+                                await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.uploadingVideo"), $"{Globals.Langu.Term("alert.uploading")} \"{uploadvideo.Title}\" {Globals.Langu.Term("alert.to")} \"{channel?.Title}\".", "success");
+                                await DailyMotionUploading(channel, uploadvideo);
                                 break;
                             case TaskModel.TaskType.YouTube:
-                                Channel = Db.ChannelPageMgr.GetChannel(uploadvideo.YouTubeId);
-                                await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.uploadingVideo"), $"{Globals.Langu.Term("alert.uploading")} \"{uploadvideo.Title}\" {Globals.Langu.Term("alert.to")} \"{Channel?.Title}\".", "success");
-                                await YouTubeUploading(Channel, uploadvideo);
+                                channel = Db.ChannelPageMgr.GetChannel(uploadvideo.YouTubeId);
+                                await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.uploadingVideo"), $"{Globals.Langu.Term("alert.uploading")} \"{uploadvideo.Title}\" {Globals.Langu.Term("alert.to")} \"{channel?.Title}\".", "success");
+                                await YouTubeUploading(channel, uploadvideo);
                                 break;
                             case TaskModel.TaskType.Vimeo:
-                                Channel = Db.ChannelPageMgr.GetChannel(uploadvideo.VimeoId);
-                                await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.uploadingVideo"), $"{Globals.Langu.Term("alert.uploading")} \"{uploadvideo.Title}\" {Globals.Langu.Term("alert.to")} \"{Channel?.Title}\".", "success");
-                                await VimeoUploading(Channel, uploadvideo);
+                                channel = Db.ChannelPageMgr.GetChannel(uploadvideo.VimeoId);
+                                await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.uploadingVideo"), $"{Globals.Langu.Term("alert.uploading")} \"{uploadvideo.Title}\" {Globals.Langu.Term("alert.to")} \"{channel?.Title}\".", "success");
+                                await VimeoUploading(channel, uploadvideo);
                                 break;
                         }
 
@@ -947,7 +941,7 @@ namespace ElvaLix.Views.Components
                 if (string.IsNullOrEmpty(uploadinfo.DMVideoId))
                     throw new Exception(Globals.ErrorName);
 
-                bool completed = UpdateTask(uploadinfo);
+                UpdateTask(uploadinfo);
 
                 await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.videoUploaded"), $"{Globals.Langu.Term("alert.videoUploadedSuccessfullyTo")} {channel.Title}. {Globals.Langu.Term("alert.itWillTakeSometimeToShowUp")}", "success");
             }
@@ -984,7 +978,7 @@ namespace ElvaLix.Views.Components
                     // An empty id means the upload failed; the catch below records it as failed.
                     if (string.IsNullOrEmpty(uploadinfo.VMVideoId))
                         throw new Exception(Globals.ErrorName);
-                    bool completed = UpdateTask(uploadinfo);
+                    UpdateTask(uploadinfo);
                     await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.videoUploaded"), $"{Globals.Langu.Term("alert.videoUploadedSuccessfullyTo")} {channel?.Title} . {Globals.Langu.Term("alert.itWillTakeSometimeToShowUp")}", "success");
                 }
                 else
@@ -994,7 +988,7 @@ namespace ElvaLix.Views.Components
                     // this error name.
                     Globals.IsError = true;
                     Globals.ErrorName = "Upload limit exceeded!";
-                    bool completed = UpdateTask(uploadinfo);
+                    UpdateTask(uploadinfo);
                     await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.uploadFailed"), Globals.Langu.Term("alert.youHaveExceededYourVimeoLimit"), "warning");
                 }
             }
@@ -1024,15 +1018,15 @@ namespace ElvaLix.Views.Components
         public bool UpdateTask(UploadVideoModel.UploadedVideo uploadinfo)
         {
             string VideoId = string.Empty;
-            if (getPendingTask.TaskType == TaskModel.TaskType.YouTube)
+            if (currentTask.TaskType == TaskModel.TaskType.YouTube)
             {
                 VideoId = uploadinfo.YTVideoId;
             }
-            else if (getPendingTask.TaskType == TaskModel.TaskType.Vimeo)
+            else if (currentTask.TaskType == TaskModel.TaskType.Vimeo)
             {
                 VideoId = uploadinfo.VMVideoId;
             }
-            else if (getPendingTask.TaskType == TaskModel.TaskType.Dailymotion)
+            else if (currentTask.TaskType == TaskModel.TaskType.Dailymotion)
             {
                 VideoId = uploadinfo.DMVideoId;
             }
@@ -1045,12 +1039,12 @@ namespace ElvaLix.Views.Components
             {
                 var task = new VelrevanModels.TaskModel.Task()
                 {
-                    ID = getPendingTask.ID,
+                    ID = currentTask.ID,
                     CompletedOn = DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss", cultureinfo),
-                    UploadVideoId = getPendingTask.UploadVideoId,
-                    AddedOn = getPendingTask.AddedOn,
+                    UploadVideoId = currentTask.UploadVideoId,
+                    AddedOn = currentTask.AddedOn,
                     Status = TaskModel.Status.Done,
-                    TaskType = getPendingTask.TaskType,
+                    TaskType = currentTask.TaskType,
                     Error = Globals.IsError,
                     ErrorName = Globals.ErrorName
                 };
@@ -1064,7 +1058,7 @@ namespace ElvaLix.Views.Components
                 Globals.IsError = false;
                 Globals.ErrorName = string.Empty;
 
-                bool isUploaded = Db.UploadVideoMgr.UpdateUploadedVideo(getPendingTask.UploadVideoId, VideoId, task.TaskType.ToString(), task.ErrorName, task.Error);
+                Db.UploadVideoMgr.UpdateUploadedVideo(currentTask.UploadVideoId, VideoId, task.TaskType.ToString(), task.ErrorName, task.Error);
 
                 return isUpdated;
             }
@@ -1072,12 +1066,12 @@ namespace ElvaLix.Views.Components
             {
                 var task = new VelrevanModels.TaskModel.Task()
                 {
-                    ID = getPendingTask.ID,
+                    ID = currentTask.ID,
                     CompletedOn = DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss", cultureinfo),
-                    UploadVideoId = getPendingTask.UploadVideoId,
-                    AddedOn = getPendingTask.AddedOn,
+                    UploadVideoId = currentTask.UploadVideoId,
+                    AddedOn = currentTask.AddedOn,
                     Status = TaskModel.Status.Done,
-                    TaskType = getPendingTask.TaskType,
+                    TaskType = currentTask.TaskType,
                     Error = Globals.IsError,
                     ErrorName = Globals.ErrorName
                 };
@@ -1087,7 +1081,7 @@ namespace ElvaLix.Views.Components
                 // updated.
                 if (isUpdated)
                 {
-                    bool isUploaded = Db.UploadVideoMgr.UpdateUploadedVideo(getPendingTask.UploadVideoId, VideoId, task.TaskType.ToString(), task.ErrorName, task.Error);
+                    Db.UploadVideoMgr.UpdateUploadedVideo(currentTask.UploadVideoId, VideoId, task.TaskType.ToString(), task.ErrorName, task.Error);
                 }
 
                 return isUpdated;

@@ -33,7 +33,7 @@ namespace ElvaLix.Views.Components
         public bool IsActiveFavoriteHashtags { get; set; }
         public bool IsActiveDiscover { get; set; }
         public bool IsActiveThumbnail { get; set; }
-        public bool IdActiveGenerate { get; set; }
+        public bool IsActiveGenerate { get; set; }
         public bool IsActiveAnalyze { get; set; }
         public bool IsActiveFavoriteVideos { get; set; }
         public bool IsActiveFavoriteChannels { get; set; }
@@ -112,7 +112,7 @@ namespace ElvaLix.Views.Components
             IsActiveFavoriteHashtags = (section.StartsWith("favoritehashtags")) ? true : false;
             IsActiveDiscover = (section.StartsWith("discover")) ? true : false;
             IsActiveThumbnail = (section.StartsWith("thumbnail")) ? true : false;
-            IdActiveGenerate = (section.StartsWith("generate")) ? true : false;
+            IsActiveGenerate = (section.StartsWith("generate")) ? true : false;
             IsActiveAnalyze = (section.StartsWith("analyze")) ? true : false;
             IsActiveFavoriteVideos = (section.StartsWith("favoritevideos")) ? true : false;
             IsActiveFavoriteChannels = (section.StartsWith("favoritechannels")) ? true : false;
@@ -204,7 +204,7 @@ namespace ElvaLix.Views.Components
             builder.AddMarkupContent(13, "\r\n            ");
             RenderNavItem(builder, 14, "sidebar.discoverVideosForKeyowrd", IsActiveDiscover, () => Navigate("/discover"), "sidebar.discoverVideosForKeyowrd", "a7", "Discover", "sidebar.discover");
             builder.AddMarkupContent(15, "\r\n            ");
-            RenderNavItem(builder, 16, "sidebar.generate", IdActiveGenerate, () => Navigate("/generate"), "sidebar.generate", "a16", "Generate", "sidebar.generate");
+            RenderNavItem(builder, 16, "sidebar.generate", IsActiveGenerate, () => Navigate("/generate"), "sidebar.generate", "a16", "Generate", "sidebar.generate");
             builder.AddMarkupContent(17, "\r\n            ");
             RenderNavItem(builder, 18, "sidebar.analyzeTheVideo", IsActiveAnalyze, () => Navigate("/analyze"), "sidebar.analyzeTheVideo", "a8", "Analyze", "sidebar.analyze");
             builder.AddMarkupContent(19, "\r\n            ");

@@ -54,7 +54,7 @@ namespace ElvaLix.Views.Shared
         private string CustEmailMessage { get; set; } = string.Empty;
         private Updater Updater;
         private bool EmailSendPopup { get; set; }
-        public string IsUpdateAvailResult { get; set; } = string.Empty;
+        public string UpdateCheckResult { get; set; } = string.Empty;
         private bool ShowPendingTask = false;
 
         private bool IsFreeVersion { get; set; } = false;
@@ -525,12 +525,12 @@ namespace ElvaLix.Views.Shared
             if (IsPeldaRaActivated)
             {
                 Updater = new Updater(Globals.APP_CAST_URL);
-                IsUpdateAvailResult = Updater.IsUpdateAvailable();
-                if (IsUpdateAvailResult.Equals("download"))
+                UpdateCheckResult = Updater.IsUpdateAvailable();
+                if (UpdateCheckResult.Equals("download"))
                 {
                     IsUpdateAvailable = true;
                 }
-                else if (IsUpdateAvailResult.Equals("install"))
+                else if (UpdateCheckResult.Equals("install"))
                 {
                     IsUpdateAvailable = true;
                     // The download is already done, so the dialog goes straight to the Install
@@ -540,9 +540,9 @@ namespace ElvaLix.Views.Shared
                 else
                 {
                     IsUpdateAvailable = false;
-                    if (!string.IsNullOrEmpty(IsUpdateAvailResult))
+                    if (!string.IsNullOrEmpty(UpdateCheckResult))
                     {
-                        await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.peldaRaUpdateError"), IsUpdateAvailResult, "danger");
+                        await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.peldaRaUpdateError"), UpdateCheckResult, "danger");
                     }
                 }
             }
@@ -558,7 +558,7 @@ namespace ElvaLix.Views.Shared
                 AppStateService.OpenInternetConnectionIssuePopup();
                 return;
             }
-            if (IsUpdateAvailResult.Equals("download"))
+            if (UpdateCheckResult.Equals("download"))
             {
                 Globals.IsHideProgressBarUpdate = false;
                 // Earlier download files are removed before a new download starts.
