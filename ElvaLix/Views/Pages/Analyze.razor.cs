@@ -105,7 +105,7 @@ namespace ElvaLix.Views.Pages
                 ViewsToLikes = YouTuber.AnalyzedViewsToLikes;
                 IsAnalyzed = true;
             }
-            GetLastFiveSearchedKeywords();
+            GetLastFiveSearchedVideos();
         }
         void SetFocusToInputField()
         {
@@ -115,22 +115,22 @@ namespace ElvaLix.Views.Pages
         {
             IsInputFieldFocus = false;
         }
-        void GetLastFiveSearchedKeywords()
+        void GetLastFiveSearchedVideos()
         {
             LastVideos = Db.LastVideoMgr.GetLastFiveVideos();
         }
 
-        void SelectKeyword(LastVideo lastVideo)
+        void SelectVideo(LastVideo lastVideo)
         {
             VideoURL = lastVideo.VideoURL;
             IsInputFieldFocus = false;
         }
-        void DeleteThisSearchedKeywords(LastVideo lastVideo)
+        void DeleteThisSearchedVideo(LastVideo lastVideo)
         {
             LastVideos.Remove(lastVideo);
             Db.LastVideoMgr.Delete(lastVideo.ID);
         }
-        void DeleteAllSearchedKeywords()
+        void DeleteAllSearchedVideos()
         {
             LastVideos.Clear();
             Db.LastVideoMgr.DeleteAll();
@@ -298,7 +298,7 @@ namespace ElvaLix.Views.Pages
             }
         }
 
-        public void GetKeyWord()
+        public void ViewKeywordsClicked()
         {
             ShowKeywords = true;
             this.StateHasChanged();
@@ -311,8 +311,7 @@ namespace ElvaLix.Views.Pages
         {
             if (b != 0)
             {
-                int result = a / b;
-                return result;
+                return a / b;
             }
             else
             {
@@ -685,8 +684,7 @@ namespace ElvaLix.Views.Pages
 
         private async Task<string> GetDescriptionAI(string description)
         {
-            string rawResponse = await Globals.aiBrain.AskAI(AIBrain.ActionEnum.Rewrite_Description, description);
-            return rawResponse;
+            return await Globals.aiBrain.AskAI(AIBrain.ActionEnum.Rewrite_Description, description);
         }
 
         private async Task<List<string>> GetKeywordsAI(string keywordOrDescription, string mode)
@@ -713,9 +711,7 @@ namespace ElvaLix.Views.Pages
 
             // Items are split on commas and not trimmed, so every item after the first keeps its
             // leading space.
-            List<string> keywords = rawResponse.Split(',').ToList();
-
-            return keywords;
+            return rawResponse.Split(',').ToList();
         }
         private async Task<List<string>> GetHashtagsWithAI(string keyword)
         {

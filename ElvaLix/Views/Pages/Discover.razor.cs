@@ -331,31 +331,31 @@ public class Discover : ComponentBase
 
                 for (int vdoidx = 0; vdoidx <= _videoList.Count - 1; vdoidx++)
                 {
-                    var vList = _videoList[vdoidx];
-                    await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.pleaseWait"), $"{Globals.Langu.Term("alert.findingData")} {vList.Title} ({vdoidx + 1}/{_videoList.Count})", "success");
-                    var vData = await ytDl.GetVideoInfo(vList.URL);
+                    var video = _videoList[vdoidx];
+                    await JS.InvokeVoidAsync("addToast", Globals.Langu.Term("alert.pleaseWait"), $"{Globals.Langu.Term("alert.findingData")} {video.Title} ({vdoidx + 1}/{_videoList.Count})", "success");
+                    var vData = await ytDl.GetVideoInfo(video.URL);
 
-                    vList.Description = vData.Description;
+                    video.Description = vData.Description;
                     // Counts missing from yt-dlp become 0, so averages and filters treat them as
                     // no engagement.
-                    vList.NumLikes = vData.LikeCount.HasValue ? vData.LikeCount.Value : 0;
-                    vList.NumDislikes = vData.DislikeCount.HasValue ? vData.DislikeCount.Value : 0;
+                    video.NumLikes = vData.LikeCount.HasValue ? vData.LikeCount.Value : 0;
+                    video.NumDislikes = vData.DislikeCount.HasValue ? vData.DislikeCount.Value : 0;
                     // Only the first category is kept. This line expects Categories to hold at
                     // least one entry.
-                    vList.Category = vData.Categories[0];
-                    vList.ChannelID = vData.ChannelID;
-                    vList.ChannelTitle = vData.Uploader;
-                    vList.CommentCount = vData.CommentCount.HasValue ? vData.CommentCount.Value : 0;
-                    vList.Keywords = vData.Tags.ToList();
+                    video.Category = vData.Categories[0];
+                    video.ChannelID = vData.ChannelID;
+                    video.ChannelTitle = vData.Uploader;
+                    video.CommentCount = vData.CommentCount.HasValue ? vData.CommentCount.Value : 0;
+                    video.Keywords = vData.Tags.ToList();
                     // A missing upload date becomes DateTime's default value. Under the Published
                     // sort, that puts such videos last.
-                    vList.Published = vData.UploadDate.HasValue ? vData.UploadDate.Value : new DateTime();
-                    vList.Title = vData.Title;
-                    vList.URL = vData.WebpageUrl;
-                    vList.VideoID = vData.DisplayID;
-                    vList.ViewCount = vData.ViewCount.HasValue ? vData.ViewCount.Value : 0;
+                    video.Published = vData.UploadDate.HasValue ? vData.UploadDate.Value : new DateTime();
+                    video.Title = vData.Title;
+                    video.URL = vData.WebpageUrl;
+                    video.VideoID = vData.DisplayID;
+                    video.ViewCount = vData.ViewCount.HasValue ? vData.ViewCount.Value : 0;
 
-                    _videoList[vdoidx] = vList;
+                    _videoList[vdoidx] = video;
                 }
             }
             // VideoList is what gets displayed and filtered. _videoList keeps the unfiltered,
@@ -406,11 +406,11 @@ public class Discover : ComponentBase
 
             // Views-to-likes uses the totals, not the averages. Example: 90,000 total views and
             // 3,000 total likes give "30:1".
-            var avvpl = Ratio(viewCount, likeCount);
-            AvgViewsToLikes = avvpl > 0 ? avvpl.ToString() + ":" + 1.ToString() : "0";
+            var viewsPerLike = Ratio(viewCount, likeCount);
+            AvgViewsToLikes = viewsPerLike > 0 ? viewsPerLike.ToString() + ":" + 1.ToString() : "0";
 
-            var avvpc = Ratio(viewCount, commentCount);
-            AvgViewsToComments = avvpc > 0 ? avvpc.ToString() + ":" + 1.ToString() : "0";
+            var viewsPerComment = Ratio(viewCount, commentCount);
+            AvgViewsToComments = viewsPerComment > 0 ? viewsPerComment.ToString() + ":" + 1.ToString() : "0";
 
             // Sentiment is the sum of average comments and average likes, as a percentage of
             // average views. Example: 150 likes plus 50 comments on 10,000 views gives 2.0, which
@@ -465,10 +465,10 @@ public class Discover : ComponentBase
                 AudienceSentiment = "This is a hot topic.";
             }
 
-            YouTuber app = new YouTuber();
+            YouTuber youTuber = new YouTuber();
             // This expects the result to contain the keys "topscore" and "lastscore". A missing
             // key would throw here.
-            _rankDifficulty = app.GetRankingDifficulty(VideoList, Keyword);
+            _rankDifficulty = youTuber.GetRankingDifficulty(VideoList, Keyword);
 
             var topscore = _rankDifficulty["topscore"];
             var lastscore = _rankDifficulty["lastscore"];
@@ -551,11 +551,11 @@ public class Discover : ComponentBase
     async Task SortButtonCliked() 
     {
         ShowLoading = true;
-        var __sortmode = SortedBy;
-        var __filtermode = FilteredBy;
-        var __minSortCount = SortMinCount;
-        _currentSortMode = __sortmode;
-        await Filter(__filtermode, __minSortCount);
+        var sortMode = SortedBy;
+        var filterMode = FilteredBy;
+        var minCount = SortMinCount;
+        _currentSortMode = sortMode;
+        await Filter(filterMode, minCount);
         ShowLoading = false;
     }
 
@@ -563,14 +563,11 @@ public class Discover : ComponentBase
     /// The current sort is applied first, then the filter. The result replaces VideoList but not
     /// _videoList.
     /// </summary>
-    async Task Filter(Filtermode filter, int val)
+    async Task Filter(Filtermode filter, int minCount)
     {
-            List<YouTuber.VideoInfo> filteredVids;
             var vids = GetSorted(_currentSortMode);
 
-            filteredVids = GetFiltered(vids, filter, val);
-
-            VideoList = filteredVids;
+            VideoList = GetFiltered(vids, filter, minCount);
 
             await InvokeAsync(() => StateHasChanged());
 
@@ -616,27 +613,27 @@ public class Discover : ComponentBase
     }
 
     /// <summary>
-    /// Filters keep videos whose chosen count is at least val. For example, with val 0 every video
-    /// passes. None returns the input list unchanged.
+    /// Filters keep videos whose chosen count is at least minCount. For example, with minCount 0
+    /// every video passes. None returns the input list unchanged.
     /// </summary>
-    List<YouTuber.VideoInfo> GetFiltered(List<YouTuber.VideoInfo> videos, Filtermode filter, int val)
+    List<YouTuber.VideoInfo> GetFiltered(List<YouTuber.VideoInfo> videos, Filtermode filter, int minCount)
     {
         if (filter == Filtermode.Comments)
         {
-            return videos.FindAll(vid => vid.CommentCount >= val);
+            return videos.FindAll(vid => vid.CommentCount >= minCount);
         }
         else if (filter == Filtermode.Dislikes)
         {
-            return videos.FindAll(vid => vid.NumDislikes >= val);
+            return videos.FindAll(vid => vid.NumDislikes >= minCount);
         }
         else if (filter == Filtermode.Likes)
         {
-            return videos.FindAll(vid => vid.NumLikes >= val);
+            return videos.FindAll(vid => vid.NumLikes >= minCount);
         }
 
         else if (filter == Filtermode.Views)
         {
-            return videos.FindAll(vid => vid.ViewCount >= val);
+            return videos.FindAll(vid => vid.ViewCount >= minCount);
         }
         else
         {
@@ -1063,8 +1060,7 @@ public class Discover : ComponentBase
 
     private async Task<string> GetDescriptionAI(string description)
     {
-        var response = await Globals.aiBrain.AskAI(AIBrain.ActionEnum.Rewrite_Description, description);
-        return response;
+        return await Globals.aiBrain.AskAI(AIBrain.ActionEnum.Rewrite_Description, description);
     }
 
     /// <summary>
@@ -1077,13 +1073,11 @@ public class Discover : ComponentBase
         string responseText = string.Empty;
         if (mode == "fromDescription")
         {
-            var response = await Globals.aiBrain.AskAI(AIBrain.ActionEnum.Get_Tags_ForDescription, keywordOrDescription);
-            responseText = response;
+            responseText = await Globals.aiBrain.AskAI(AIBrain.ActionEnum.Get_Tags_ForDescription, keywordOrDescription);
         }
         else if (mode == "fromKeyword")
         {
-            var response = await Globals.aiBrain.AskAI(AIBrain.ActionEnum.Get_MoreTags_ForTag, keywordOrDescription);
-            responseText = response;
+            responseText = await Globals.aiBrain.AskAI(AIBrain.ActionEnum.Get_MoreTags_ForTag, keywordOrDescription);
         }
 
         // Only the first colon is used, so a colon inside a keyword after the first one is kept.
@@ -1092,8 +1086,7 @@ public class Discover : ComponentBase
             responseText = responseText.Substring(responseText.IndexOf(":") + 1);
         }
         responseText = responseText.Replace(@"- ", @"");
-        var responseKeywords = responseText.Split(',').ToList();
-        return responseKeywords;
+        return responseText.Split(',').ToList();
     }
 
     /// <summary>
@@ -1102,9 +1095,7 @@ public class Discover : ComponentBase
     /// </summary>
     private async Task<List<string>> GetTitlesAI(string title)
     {
-        string responseText;
-        var response = await Globals.aiBrain.AskAI(AIBrain.ActionEnum.Get_TitleOptions, title);
-        responseText = response;
+        string responseText = await Globals.aiBrain.AskAI(AIBrain.ActionEnum.Get_TitleOptions, title);
 
         if (responseText.Contains(":"))
         {
@@ -1119,8 +1110,7 @@ public class Discover : ComponentBase
             parts[i] = Regex.Replace(parts[i], @"^\d+\.\s+", "").Trim();
         }
 
-        var titlesFromAi = parts.ToList();
-        return titlesFromAi;
+        return parts.ToList();
     }
 
     /// <summary>
@@ -1131,9 +1121,7 @@ public class Discover : ComponentBase
     {
         var finalList = new List<string>();
 
-        string responseText;
-        var response = await Globals.aiBrain.AskAI(AIBrain.ActionEnum.Get_More_HashTags_For_HashTag, keyword);
-        responseText = response;
+        string responseText = await Globals.aiBrain.AskAI(AIBrain.ActionEnum.Get_More_HashTags_For_HashTag, keyword);
 
         if (responseText.Contains(":"))
         {
@@ -1143,16 +1131,16 @@ public class Discover : ComponentBase
         responseText = responseText.Replace(@"- ", @"")
             .Replace(@".", @"");
 
-        var concatenatedHashtags = responseText.Split(',');
+        var splitHashtags = responseText.Split(',');
 
         
-        foreach (var tag in concatenatedHashtags)
+        foreach (var tag in splitHashtags)
         {
-            var logicalKeywords = tag.Trim();
-            if (!logicalKeywords.Trim().StartsWith("#"))
-                logicalKeywords = @"#" + logicalKeywords;
+            var hashtag = tag.Trim();
+            if (!hashtag.Trim().StartsWith("#"))
+                hashtag = @"#" + hashtag;
 
-            finalList.Add(logicalKeywords);
+            finalList.Add(hashtag);
         }
 
         return finalList;

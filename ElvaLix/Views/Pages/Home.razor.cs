@@ -217,15 +217,13 @@ public class Home : ComponentBase
 	/// </summary>
 	public async Task<List<string>> GetKeywords(string keyword)
 	{
-		var action = AIBrain.ActionEnum.Get_MoreTags_ForTag;
-		var text = await Globals.aiBrain.AskAI(action, keyword);
+		var text = await Globals.aiBrain.AskAI(AIBrain.ActionEnum.Get_MoreTags_ForTag, keyword);
 		if (text.Contains(":"))
 		{
 			text = text.Substring(text.IndexOf(":") + 1);
 		}
 		text = text.Replace("- ", "");
-		string[] textList = text.Split(",");
-		return textList.ToList();
+		return text.Split(",").ToList();
 	}
 	private async Task Go_Clicked()
 	{
