@@ -185,8 +185,7 @@ public partial class FavoriteHashtag : LayoutComponentBase
     private void BtnDeleteTag(int itemId)
     {
         ShowLoading = true;
-        int id = itemId;
-        Db.FavHashTagMgr.Delete(id);
+        Db.FavHashTagMgr.Delete(itemId);
         FilteredFavHashtags = Db.FavHashTagMgr.GetList(_groupId);
         FavHashtags = FilteredFavHashtags;
         ShowLoading = false;
@@ -290,9 +289,7 @@ public partial class FavoriteHashtag : LayoutComponentBase
     private async Task<List<string>> GetHashtagsAI(string keyword)
     {
         List<string> hashtags = new List<string>();
-        var jsonResponse = await Globals.aiBrain.AskAI(AIBrain.ActionEnum.Get_More_HashTags_For_HashTag, keyword);
-
-        var hashtageString = jsonResponse;
+        var hashtageString = await Globals.aiBrain.AskAI(AIBrain.ActionEnum.Get_More_HashTags_For_HashTag, keyword);
 
         if (hashtageString.Contains(":"))
         {

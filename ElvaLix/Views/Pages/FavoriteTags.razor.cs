@@ -285,8 +285,7 @@ namespace ElvaLix.Views.Pages
         {
             ShowLoading = true;
 
-            int _itemId = itemId;
-            Db.FavTagMgr.Delete(_itemId);
+            Db.FavTagMgr.Delete(itemId);
 
             // Rebuilds the list after deleting, so any active search filter is dropped and every
             // tag in the group is shown.
@@ -406,8 +405,7 @@ namespace ElvaLix.Views.Pages
         /// </summary>
         public async Task<List<string>> GetKeywordsAI(string keyword)
         {
-            var response = await Globals.aiBrain.AskAI(AIBrain.ActionEnum.Get_MoreTags_ForTag, keyword);
-            var responseText = response;
+            var responseText = await Globals.aiBrain.AskAI(AIBrain.ActionEnum.Get_MoreTags_ForTag, keyword);
 
             if (responseText.Contains(":"))
             {

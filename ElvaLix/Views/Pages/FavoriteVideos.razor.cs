@@ -234,8 +234,8 @@ namespace ElvaLix.Views.Pages
                 else
                 {
                     string videoid = "";
-                    string hashtags = "";
                     string tags = "";
+                    string hashtags = "";
 
                     YouTuber yt = new YouTuber();
 
@@ -272,7 +272,7 @@ namespace ElvaLix.Views.Pages
                         {
                             foreach (string tag in listtags)
                             {
-                                hashtags = hashtags + tag + ", ";
+                                tags = tags + tag + ", ";
                             }
                         }
 
@@ -282,7 +282,7 @@ namespace ElvaLix.Views.Pages
 
                             foreach (string hashtag in listHashtags)
                             {
-                                tags = tags + hashtag + ", ";
+                                hashtags = hashtags + hashtag + ", ";
                             }
                         }
 
@@ -291,8 +291,8 @@ namespace ElvaLix.Views.Pages
                         {
                             Title = this._video.Title,
                             Description = this._video.Description,
-                            Keywords = hashtags,
-                            HashTags = tags,
+                            Keywords = tags,
+                            HashTags = hashtags,
                             ViewCount = this._video.ViewCount,
                             LikeCount = this._video.NumLikes,
                             DislikeCount = this._video.NumDislikes,
@@ -428,12 +428,12 @@ namespace ElvaLix.Views.Pages
             if (!string.IsNullOrEmpty(GroupName.Trim()))
             {
                 this.ShowLoading = true;
-                var createBinpGroupData = new GroupVideo
+                var newGroup = new GroupVideo
                 {
                     GroupName = this.GroupName
                 };
 
-                this.Db.GroupVideoMgr.Add(createBinpGroupData);
+                this.Db.GroupVideoMgr.Add(newGroup);
 
                 this.ShowGroups();
                 this.ShowLoading = false;
@@ -1008,8 +1008,7 @@ namespace ElvaLix.Views.Pages
         /// <returns></returns>
         private async Task<List<string>> FindTagsWithAI(string keyword)
         {
-            string result = await Globals.aiBrain.AskAI(AIBrain.ActionEnum.Get_MoreTags_ForTag, keyword);
-            string newTags = result;
+            string newTags = await Globals.aiBrain.AskAI(AIBrain.ActionEnum.Get_MoreTags_ForTag, keyword);
             // Everything up to and including the first colon is dropped to remove a lead-in line.
             // For example, "Here are tags: a, b" becomes " a, b". A colon inside a tag would also
             // cut the text there.
@@ -1032,8 +1031,7 @@ namespace ElvaLix.Views.Pages
         private async Task<List<string>> FindHashtagsWithAI(string keyword)
         {
             List<string> hashtags = new List<string>();
-            string result = await Globals.aiBrain.AskAI(AIBrain.ActionEnum.Get_More_HashTags_For_HashTag, keyword);
-            string newTags = result;
+            string newTags = await Globals.aiBrain.AskAI(AIBrain.ActionEnum.Get_More_HashTags_For_HashTag, keyword);
             if (newTags.Contains(":"))
             {
                 newTags = newTags.Substring(newTags.IndexOf(":") + 1);
@@ -1065,8 +1063,7 @@ namespace ElvaLix.Views.Pages
         /// <returns></returns>
         private async Task<List<string>> GetTitlesAI(string title)
         {
-            string result = await Globals.aiBrain.AskAI(AIBrain.ActionEnum.Get_TitleOptions, title);
-            string newTitles = result;
+            string newTitles = await Globals.aiBrain.AskAI(AIBrain.ActionEnum.Get_TitleOptions, title);
             if (newTitles.Contains(":"))
             {
                 newTitles = newTitles.Substring(newTitles.IndexOf(":") + 1);
@@ -1091,9 +1088,7 @@ namespace ElvaLix.Views.Pages
         /// <returns></returns>
         private async Task<string> GetDescriptionAI(string description)
         {
-            string result = await Globals.aiBrain.AskAI(AIBrain.ActionEnum.Rewrite_Description, description);
-            string newDescription = result;
-            return newDescription;
+            return await Globals.aiBrain.AskAI(AIBrain.ActionEnum.Rewrite_Description, description);
         }
 
         /// <summary>
@@ -1103,17 +1098,15 @@ namespace ElvaLix.Views.Pages
         /// <returns></returns>
         private async Task<List<string>> GetKeywordsAI(string description)
         {
-            string newDescription = string.Empty;
-            string result = await Globals.aiBrain.AskAI(AIBrain.ActionEnum.Get_Tags_ForDescription, description);
-            newDescription = result;
+            string newKeywords = await Globals.aiBrain.AskAI(AIBrain.ActionEnum.Get_Tags_ForDescription, description);
             // Text up to the first colon is cut as a lead-in, the same rule as for tags. The
             // remaining comma-separated pieces keep their spaces.
-            if (newDescription.Contains(":"))
+            if (newKeywords.Contains(":"))
             {
-                newDescription = newDescription.Substring(newDescription.IndexOf(":") + 1);
+                newKeywords = newKeywords.Substring(newKeywords.IndexOf(":") + 1);
             }
-            newDescription = newDescription.Replace("- ", "");
-            List<string> listTags = newDescription.Split(',').ToList();
+            newKeywords = newKeywords.Replace("- ", "");
+            List<string> listTags = newKeywords.Split(',').ToList();
             return listTags;
         }
 
