@@ -58,7 +58,7 @@ namespace ElvaLix.Views.Pages
                                                 VideoId = data.id,
                                                 URL = $"https://www.youtube.com/watch?v={data.id}",
                                                 Title = title,
-                                                PublishedDate = Convert.ToDateTime(date),
+                                                PublishedDate = date,
                                                 Description = desc,
                                                 Thumbnail = thmb,
                                                 ChannelID = channel.ChannelId,
@@ -73,8 +73,7 @@ namespace ElvaLix.Views.Pages
                                             {
                                                 foreach (var tag in data.snippet.tags)
                                                 {
-                                                    string tg = (string)tag;
-                                                    tags.Add(tg);
+                                                    tags.Add((string)tag);
                                                 }
                                             }
                                             // Tags are stored as one comma-joined string; a video

@@ -311,12 +311,11 @@ namespace ElvaLix.Views.Pages
                 _channVideos = Db.ChannelVideosMgr.GetList(Fav_Channel.ChannelId);
                 if (_channVideos.Count > 0)
                 {
-                    foreach (var vids in _channVideos)
+                    foreach (var video in _channVideos)
                     {
-                        var vid =  GetVideoInfo(vids, Fav_Channel);
                         // VideoList is added to, not replaced, so videos from any list shown
                         // earlier stay in front of these.
-                        VideoList.Add(vid);
+                        VideoList.Add(GetVideoInfo(video, Fav_Channel));
                     }
                     // This does not copy the list: both names now point to the same list until a
                     // search replaces VideoList.
@@ -331,10 +330,9 @@ namespace ElvaLix.Views.Pages
 
                     if (_channVideos.Count > 0)
                     {
-                        foreach (var vids in _channVideos)
+                        foreach (var video in _channVideos)
                         {
-                            var vid = GetVideoInfo(vids, Fav_Channel);
-                            VideoList.Add(vid);
+                            VideoList.Add(GetVideoInfo(video, Fav_Channel));
                         }
                         VideoListCopy = VideoList;
                     }

@@ -53,7 +53,7 @@ namespace ElvaLix.Views.Pages
                             obj.ChannelThumbnail = (string)detail.items[0].snippet.thumbnails["medium"].url;
                             // The stored address is rebuilt from the returned id, so "/c/" and "@"
                             // inputs are saved in the same form as "/channel/" inputs.
-                            obj.ChannelURL = (string)($"https://youtube.com/channel/" + detail.items[0].id);
+                            obj.ChannelURL = $"https://youtube.com/channel/" + detail.items[0].id;
                             obj.GroupID = _groupId;
                             obj.Title = (string)detail.items[0].snippet.title;
                             // These explicit casts throw when the value cannot be converted, for
@@ -104,7 +104,7 @@ namespace ElvaLix.Views.Pages
                             FavChannel obj = new();
                             obj.ChannelId = channelUrl;
                             obj.ChannelThumbnail = (string)detail.items[0].snippet.thumbnails["medium"].url;
-                            obj.ChannelURL = (string)($"https://youtube.com/channel/" + detail.items[0].id);
+                            obj.ChannelURL = $"https://youtube.com/channel/" + detail.items[0].id;
                             obj.GroupID = _groupId;
                             obj.Title = (string)detail.items[0].snippet.title;
                             obj.SubscriberCount = (int)detail.items[0].statistics.subscriberCount;

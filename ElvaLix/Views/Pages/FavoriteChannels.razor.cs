@@ -71,8 +71,7 @@ namespace ElvaLix.Views.Pages
             {
                 foreach (ChannelVideo video in _channVideos)
                 {
-                    VideoInfo Vinfo = GetVideoInfo(video, Fav_Channel);
-                    VideoList.Add(Vinfo);
+                    VideoList.Add(GetVideoInfo(video, Fav_Channel));
                 }
                 // Assigns the same list reference, not a copy, so both names point to one list.
                 this.VideoListCopy = this.VideoList;

@@ -78,13 +78,13 @@ public class HashtagFinder : ComponentBase
         // path.
         return null;
     }
-    private void RemoveKeywordFromHistory(DisplayHashtag displayhashtags)
+    private void RemoveKeywordFromHistory(DisplayHashtag displayHashtag)
     {
         ShowLoading = true;
         // Removed from the on-screen list first, then deleted by Id from the database, so both
         // stay in step.
-        ListHashtag.Remove(displayhashtags);
-        Db.LastHashtagMgr.Delete(displayhashtags.Id);
+        ListHashtag.Remove(displayHashtag);
+        Db.LastHashtagMgr.Delete(displayHashtag.Id);
         ShowLoading = false;
         StateHasChanged();
     }
@@ -150,10 +150,9 @@ public class HashtagFinder : ComponentBase
     private async Task<List<string>> FindWithAI(string keyword)
     {
         List<string> hashtags = new List<string>();
-        var result = await Globals.aiBrain.AskAI(Classes.AIBrain.ActionEnum.Get_More_HashTags_For_HashTag, keyword);
+        var rawText = await Globals.aiBrain.AskAI(Classes.AIBrain.ActionEnum.Get_More_HashTags_For_HashTag, keyword);
 
         // Split by comma and trim whitespace
-        var rawText = result;
         // Drops any lead-in ending at the first colon. For example, "Here are some: cats, dogs."
         // becomes " cats, dogs." before the cleanup below.
         if (rawText.Contains(":"))
@@ -283,7 +282,7 @@ public class HashtagFinder : ComponentBase
         // The static field holds this same list instance, not a copy, so the next visit without a
         // route parameter reuses it.
         API.YouTuber.FoundHashtag = ListHashtags;
-        int maxResult = Convert.ToInt32(MaxResult);
+        int maxResult = MaxResult;
         // A second client is built with proxy, language and region settings for the video search.
         // The suggestion call above uses a default client.
         API.YouTuber youtuber = new API.YouTuber(Globals.UseProxies, Globals.ProxyAddress, Globals.Lang, Globals.Region);
@@ -343,22 +342,22 @@ public class HashtagFinder : ComponentBase
     }
     private List<DisplayHashtagGroup> GetHashtagGroups()
     {
-        List<DisplayHashtagGroup> hashtagList = new List<DisplayHashtagGroup>();
+        List<DisplayHashtagGroup> displayHashtagGroups = new List<DisplayHashtagGroup>();
         _groupHashtag = Db.GroupHashTagMgr.GetList();
         // Always returns a list, empty when no groups exist, so RenderContextMenu can read Count
         // without a null check.
         if (_groupHashtag.Count >= 1)
         {
-            foreach (var hashTag in _groupHashtag)
+            foreach (var hashtagGroup in _groupHashtag)
             {
-                DisplayHashtagGroup displayHashtag = new DisplayHashtagGroup();
-                displayHashtag.Id = hashTag.ID;
-                displayHashtag.GroupName = hashTag.GroupName;
-                hashtagList.Add(displayHashtag);
+                DisplayHashtagGroup displayHashtagGroup = new DisplayHashtagGroup();
+                displayHashtagGroup.Id = hashtagGroup.ID;
+                displayHashtagGroup.GroupName = hashtagGroup.GroupName;
+                displayHashtagGroups.Add(displayHashtagGroup);
             }
-            return hashtagList ?? new List<DisplayHashtagGroup>();
+            return displayHashtagGroups;
         }
-        return hashtagList ?? new List<DisplayHashtagGroup>();
+        return displayHashtagGroups;
     }
     private async Task ShowContextMenu(MouseEventArgs e, string elimentId)
     {

@@ -190,10 +190,9 @@ public partial class TagFinder
     /// </summary>
     private async Task<List<string?>?> FindWithAI(string keyword)
     {
-        var response = await Globals.aiBrain.AskAI(AIBrain.ActionEnum.Get_MoreTags_ForTag, keyword);
+        var content = await Globals.aiBrain.AskAI(AIBrain.ActionEnum.Get_MoreTags_ForTag, keyword);
 
         // Remove the label that ends with ':'
-        var content = response;
         if (content.Contains(":"))
         {
             content = content.Substring(content.IndexOf(':') + 1);
@@ -322,7 +321,7 @@ public partial class TagFinder
             YouTuber.FoundTags = ListTags;
 
             // Use YouTuber to get keywords
-            int maxresults = Convert.ToInt32(MaxResult);
+            int maxresults = MaxResult;
             // This second instance is built with the proxy, language and region settings for the
             // video search and the per-video keyword lookups. The suggestion call above used the
             // default constructor.
@@ -422,11 +421,11 @@ public partial class TagFinder
         _groupTags = Db.GroupTagMgr.GetList();
         if (_groupTags.Count >= 1)
         {
-            foreach (var tag in _groupTags)
+            foreach (var tagGroup in _groupTags)
             {
                 DisplayTagGroup displayTagGroup = new DisplayTagGroup();
-                displayTagGroup.Id = tag.ID;
-                displayTagGroup.GroupName = tag.GroupName;
+                displayTagGroup.Id = tagGroup.ID;
+                displayTagGroup.GroupName = tagGroup.GroupName;
                 lst.Add(displayTagGroup);
             }
             return lst;
