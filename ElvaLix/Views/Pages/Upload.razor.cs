@@ -57,7 +57,7 @@ namespace ElvaLix.Views.Pages
         private string YouTubeURL = "https://www.youtube.com/watch?v=";
         private string VimdeoURL = "https://vimeo.com/";
         private string DailymotionURL = "http://www.dailymotion.com/video/";
-        private void SelectChannel(UploadedVideo video)
+        private void SelectVideo(UploadedVideo video)
         {
             SelectedVideoId = video.Id;
         }
@@ -291,7 +291,7 @@ namespace ElvaLix.Views.Pages
             builder.OpenElement(0, "tr");
             // Clicking anywhere on the row selects it. The highlight class below updates on the
             // re-render that follows the event.
-            builder.AddAttribute(1, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => SelectChannel(video)));
+            builder.AddAttribute(1, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => SelectVideo(video)));
             builder.AddAttribute(2, "class", video.Id == SelectedVideoId ? "upload-table-selected" : "");
 
             // Account
